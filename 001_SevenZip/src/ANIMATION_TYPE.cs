@@ -1,0 +1,20 @@
+using AnimationOrTween;
+using UnityEngine;
+/// <summary>
+/// 类别。
+/// </summary>
+public enum ANIMATION_TYPE
+{
+    /// <summary>
+    /// 没有。
+    /// </summary>
+    None,
+    /// <summary>
+    /// 大变小。
+    /// </summary>
+    BigToSmall,
+    /// <summary>
+    /// 小变大。
+    /// </summary>
+    SmallToBig
+}
