@@ -8,7 +8,7 @@ public enum ANIMATION_TYPE
     /// <summary>
     /// 没有。
     /// </summary>
-    None,
+    NONE,
     /// <summary>
     /// 大变小。
     /// </summary>

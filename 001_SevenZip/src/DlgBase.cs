@@ -2,8 +2,8 @@ using UnityEngine;
 
 public enum DlgColliderMode
 {
-    None,           //[默认]关闭本窗口时，碰撞体是关闭的，即，不可点击;
-    Transparent,    //关闭本窗口时，碰撞体处于打开状态;
+    NONE,           //[默认]关闭本窗口时，碰撞体是关闭的，即，不可点击;
+    ALPHA_MASK,     //关闭本窗口时，碰撞体处于打开状态;
 }
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using UnityEngine;
-using TW;
 using SevenZip;
 using SevenZip.Compression.LZMA;
 using System.Threading;

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using LitJson;
 
 public delegate TValue
 ImporterFunc<TJson, TValue> (TJson input);

@@ -733,6 +733,7 @@ namespace TwUI
         {
             m_currentDlg = dialog;
             dialog.ShowWindow();
+            AddColliderBgForDialog(dialog);
             // Registered before the open animation and OnOpenDialog, so FindDialog inside the
             // callback finds it.
             m_dicShownDlg[strDlg] = dialog;
