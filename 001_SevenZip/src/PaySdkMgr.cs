@@ -44,7 +44,7 @@ public class PaySdkMgr
     {
         if (m_Sdk == null)
         {
-            m_Sdk = new PaySdkStandIn();
+            m_Sdk = new PaySdkStandIn(this);
         }
         m_Sdk.Init();
     }

@@ -37,6 +37,9 @@ namespace RalriVik
 
         private IEnumerator LoadAssetBundlesCo()
         {
+            // Starts on the next frame, so that listeners the caller registers right after
+            // LoadAssetBundles hear every event.
+            yield return null;
             FireEvent(TwLoadStatus.加载资源开始, new TwEvtArgs(this, TwLoadStatus.加载资源开始));
 
             string pack = Application.streamingAssetsPath + "/" + PACK_FILE;

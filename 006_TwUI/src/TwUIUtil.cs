@@ -56,7 +56,7 @@ namespace TwUI
             sprite.depth = -1;
             sprite.width = Screen.width * 2;
             sprite.height = Screen.height * 2;
-            sprite.color = mode == DlgColliderMode.ALPHA_MASK ? new Color(0, 0, 0, 0.5f) : Color.clear;
+            sprite.color = mode == DlgColliderMode.ALPHA_MASK ? new Color(0, 0, 0, 0.5f) : new Color(0, 0, 0, 0);
             bg.AddComponent<BoxCollider>();
             NGUITools.UpdateWidgetCollider(bg);
         }
