@@ -36,6 +36,19 @@ public static class Program
     }
 
     /// <summary>
+    /// Prints the update dialog's texts when they have changed.
+    /// </summary>
+    static void Show(UpdateUI dialog)
+    {
+        string shown = dialog.m_LbTipsText.text + " " + dialog.m_LbProgressText.text;
+        if (shown != s_Shown && shown.Trim().Length > 0)
+        {
+            s_Shown = shown;
+            Console.WriteLine("[screen] " + shown);
+        }
+    }
+
+    /// <summary>
     /// Called once a frame: prints what changed on the screen and in the game's state.
     /// </summary>
     static void Watch()
@@ -47,17 +60,12 @@ public static class Program
             s_LoaderSeen = true;
             foreach (int evt in new int[] { TwLoadStatus.加载资源开始, TwLoadStatus.解密资源文件, TwLoadStatus.打包加载资源文件进度, TwLoadStatus.加载资源结束, TwLoadStatus.加载脚本开始, TwLoadStatus.加载脚本结束 })
             {
-                TwGameMain.RegistLoaderEvent(evt, e => Console.WriteLine("[screen] " + dialog.m_LbTipsText.text + " " + dialog.m_LbProgressText.text));
+                TwGameMain.RegistLoaderEvent(evt, e => Show(dialog));
             }
         }
         if (dialog != null)
         {
-            string shown = dialog.m_LbTipsText.text + " " + dialog.m_LbProgressText.text;
-            if (shown != s_Shown && shown.Trim().Length > 0)
-            {
-                s_Shown = shown;
-                Console.WriteLine("[screen] " + shown);
-            }
+            Show(dialog);
         }
         if (!s_ConfigSeen && !TwKVconfig.GetStrById(82).StartsWith("Unknown"))
         {

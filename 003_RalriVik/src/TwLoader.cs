@@ -47,7 +47,7 @@ namespace RalriVik
             {
                 byte[] bytes = File.ReadAllBytes(pack);
                 long outSize = BitConverter.ToInt64(bytes, 5);
-                long[] progress = new long[] { 0, outSize };
+                long[] progress = new long[] { 0, 0 };
                 MemoryStream output = new MemoryStream();
                 XCommon.ZIP.DecompresFileForPath(output, bytes, (inSize, outDone) =>
                 {
