@@ -102,11 +102,8 @@ public class MoreInfoShow : MonoBehaviour {
         // Lets the label size fit the text so localSize gives the stack spacing.
         m_InfoLabel.overflowMethod = UILabel.Overflow.ResizeFreely;
 
-        if (tweener == null)
-        {
-            // Cached once; the set of tweeners is assumed not to change.
-            tweener = m_InfoLabel.gameObject.GetComponents<UITweener>();
-        }
+        // Fetched on each show: MsgListFade adds its TweenAlpha only after the first show.
+        tweener = m_InfoLabel.gameObject.GetComponents<UITweener>();
 
         for (int i = 0; i < tweener.Length; i++)
         {
