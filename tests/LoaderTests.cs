@@ -26,22 +26,11 @@ public class LoaderTests : GameTest
         RunUntil(() => events.Any(e => e.m_evtType == TwLoadStatus.加载脚本结束));
     }
 
-    /// <summary>res.pack in XCommon's pack format, LZMA-compressed.</summary>
-    long Pack(params (string path, string text)[] files)
+    /// <summary>res.pack: a pack LZMA-compressed; returns the unpacked size.</summary>
+    long PackFile(params (string path, string text)[] files)
     {
-        MemoryStream raw = new MemoryStream();
-        BinaryWriter w = new BinaryWriter(raw);
-        int offset = 0;
-        foreach ((string path, string text) in files)
-        {
-            byte[] p = Encoding.UTF8.GetBytes(path), data = Encoding.UTF8.GetBytes(text);
-            w.Write(p.Length);
-            w.Write(p);
-            w.Write(offset);
-            w.Write(offset += data.Length);
-            w.Write(data);
-        }
-        File.WriteAllBytes(Path.Combine(Root, "raw"), raw.ToArray());
+        byte[] raw = Pack(files);
+        File.WriteAllBytes(Path.Combine(Root, "raw"), raw);
         XCommon.ZIP.CompressFileLZMA(Path.Combine(Root, "raw"), Path.Combine(Streaming, "res.pack"));
         return raw.Length;
     }
@@ -54,7 +43,7 @@ public class LoaderTests : GameTest
         Bundle("ui", ("Hero.txt", "shipped"));
         Bundle("atlas", ("Common.prefab", "{ \"name\": \"Common\" }"));
         // A big first entry keeps the unpacking thread busy for some frames.
-        long size = Pack(("big.bin", new string('a', 1 << 17)), ("ui/Hero.txt", "packed"));
+        long size = PackFile(("big.bin", new string('a', 1 << 17)), ("ui/Hero.txt", "packed"));
 
         Load();
 

@@ -10,24 +10,6 @@ using Xunit;
 
 public class ToolsTests : GameTest
 {
-    /// <summary>A pack as XCommon.ZIP.ReadOutFiles reads it: [int32 pathLen][path][int32 start][int32 end][bytes].</summary>
-    static byte[] Pack(params (string path, string text)[] files)
-    {
-        var ms = new MemoryStream();
-        var w = new BinaryWriter(ms);
-        int offset = 0;
-        foreach ((string path, string text) in files)
-        {
-            byte[] name = Encoding.UTF8.GetBytes(path), data = Encoding.UTF8.GetBytes(text);
-            w.Write(name.Length);
-            w.Write(name);
-            w.Write(offset);
-            w.Write(offset += data.Length);
-            w.Write(data);
-        }
-        return ms.ToArray();
-    }
-
     /// <summary>Compresses the bytes with CompressFileLZMA and returns the packed file's bytes.</summary>
     byte[] Lzma(byte[] raw, Action<long, long, long> progress = null)
     {

@@ -4,33 +4,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIGrid : MonoBehaviour
+/// <summary>Base of the layouts: they reposition at Start, and in the Update after repositionNow is set.</summary>
+public abstract class UIWidgetContainer : MonoBehaviour
 {
-    public delegate void OnReposition();
-
-    public enum Arrangement
-    {
-        Horizontal,
-        Vertical,
-    }
-
-    public enum Sorting
-    {
-        None,
-        Alphabetic,
-        Horizontal,
-        Vertical,
-    }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public Sorting sorting = Sorting.None;
-    /// <summary>Cells per row (Horizontal) or per column (Vertical); 0 means no wrapping.</summary>
-    public int maxPerLine;
-    public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public bool hideInactive;
-    public OnReposition onReposition;
-
     protected bool mReposition;
 
     public bool repositionNow
@@ -60,6 +36,36 @@ public class UIGrid : MonoBehaviour
         enabled = false;
     }
 
+    public abstract void Reposition();
+}
+
+public class UIGrid : UIWidgetContainer
+{
+    public delegate void OnReposition();
+
+    public enum Arrangement
+    {
+        Horizontal,
+        Vertical,
+    }
+
+    public enum Sorting
+    {
+        None,
+        Alphabetic,
+        Horizontal,
+        Vertical,
+    }
+
+    public Arrangement arrangement = Arrangement.Horizontal;
+    public Sorting sorting = Sorting.None;
+    /// <summary>Cells per row (Horizontal) or per column (Vertical); 0 means no wrapping.</summary>
+    public int maxPerLine;
+    public float cellWidth = 200f;
+    public float cellHeight = 200f;
+    public bool hideInactive;
+    public OnReposition onReposition;
+
     /// <summary>Children in layout order: sibling order, or sorted as sorting says.</summary>
     public List<Transform> GetChildList()
     {
@@ -73,7 +79,7 @@ public class UIGrid : MonoBehaviour
     }
 
     /// <summary>Puts the children on cells of cellWidth x cellHeight, the first at the origin, going right and down.</summary>
-    public void Reposition()
+    public override void Reposition()
     {
         mReposition = false;
         int along = 0;
@@ -124,7 +130,7 @@ public class UIGrid : MonoBehaviour
     }
 }
 
-public class UITable : MonoBehaviour
+public class UITable : UIWidgetContainer
 {
     public enum Direction
     {
@@ -147,35 +153,6 @@ public class UITable : MonoBehaviour
     public bool hideInactive = true;
     public Vector2 padding = Vector2.zero;
 
-    protected bool mReposition;
-
-    public bool repositionNow
-    {
-        set
-        {
-            if (value)
-            {
-                mReposition = true;
-                enabled = true;
-            }
-        }
-    }
-
-    protected virtual void Start()
-    {
-        Reposition();
-        enabled = false;
-    }
-
-    protected virtual void Update()
-    {
-        if (mReposition)
-        {
-            Reposition();
-        }
-        enabled = false;
-    }
-
     public List<Transform> GetChildList()
     {
         return UIGrid.ChildList(transform, hideInactive, (int)sorting);
@@ -186,7 +163,7 @@ public class UITable : MonoBehaviour
     /// wide as its widest cell, each row as tall as its tallest, with padding around every cell.
     /// Rows go down from the origin (or up with Direction.Up).
     /// </summary>
-    public void Reposition()
+    public override void Reposition()
     {
         mReposition = false;
         List<Transform> list = GetChildList();
