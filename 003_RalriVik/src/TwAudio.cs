@@ -67,7 +67,7 @@ namespace RalriVik
         {
             foreach (AudioSource pAs in m_dicAudioPool.Values)
             {
-                GameObject.Destroy(pAs);
+                GameObject.Destroy(pAs.gameObject);
             }
             m_dicAudioPool.Clear();
         }
