@@ -15,16 +15,13 @@ public class PaySdkMgr
     public enum ePayCmd
     {
         Init,
-        Login,
         Pay,
-        Exit,
     }
 
     public enum ePayResult
     {
         Success,
         Failed,
-        Cancel,
     }
 
     /// <summary>
