@@ -134,6 +134,19 @@ public abstract class GameTest : IDisposable
         return dir;
     }
 
+    protected static readonly string ModuleDir = Path.Combine(AppContext.BaseDirectory, "module");
+
+    /// <summary>Copies the test module into a folder as name.dll.bytes (and .pdb.bytes).</summary>
+    protected static void CopyModule(string dir, bool pdb = true)
+    {
+        Directory.CreateDirectory(dir);
+        File.Copy(Path.Combine(ModuleDir, "ScriptBase.dll"), Path.Combine(dir, "ScriptBase.dll.bytes"));
+        if (pdb)
+        {
+            File.Copy(Path.Combine(ModuleDir, "ScriptBase.pdb"), Path.Combine(dir, "ScriptBase.pdb.bytes"));
+        }
+    }
+
     /// <summary>A pack as XCommon.ZIP.ReadOutFiles reads it: [int32 pathLen][path][int32 start][int32 end][bytes].</summary>
     protected static byte[] Pack(params (string path, string text)[] files)
     {

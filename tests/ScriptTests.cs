@@ -9,19 +9,7 @@ using Xunit;
 
 public class ScriptTests : GameTest
 {
-    static readonly string ModuleDir = Path.Combine(AppContext.BaseDirectory, "module");
     static readonly string[] Base = { "ScriptBase" };
-
-    /// <summary>Copies the test module into a folder as name.dll.bytes (and .pdb.bytes).</summary>
-    static void CopyModule(string dir, bool pdb = true)
-    {
-        Directory.CreateDirectory(dir);
-        File.Copy(Path.Combine(ModuleDir, "ScriptBase.dll"), Path.Combine(dir, "ScriptBase.dll.bytes"));
-        if (pdb)
-        {
-            File.Copy(Path.Combine(ModuleDir, "ScriptBase.pdb"), Path.Combine(dir, "ScriptBase.pdb.bytes"));
-        }
-    }
 
     static object Field(object o, string name)
     {

@@ -19,7 +19,6 @@ public abstract class StartKit : GameTest
     {
         Server = Path.Combine(Root, "server");
         Directory.CreateDirectory(Server);
-        ResetSdk();
         Time.timeScale = 10; // the dialog waits 0.2 s + 1 s + 1 s of game time
         string prefab = File.ReadAllText(Path.Combine(Repo, "Assets/Resources/Update/DlgUpdate.prefab"));
         WriteFile("Assets/Resources/Update/DlgUpdate.prefab", prefab);
@@ -29,23 +28,7 @@ public abstract class StartKit : GameTest
         File.Copy(Path.Combine(Repo, "Assets/StreamingAssets/english.csv"), Path.Combine(Streaming, "english.csv"));
         WriteFile("Assets/StreamingAssets/version.txt", "1|1.0.0");
         WriteFile("Assets/StreamingAssets/assetbundles.txt", "dll");
-        string dll = Bundle("dll"), module = Path.Combine(AppContext.BaseDirectory, "module");
-        File.Copy(Path.Combine(module, "ScriptBase.dll"), Path.Combine(dll, "ScriptBase.dll.bytes"));
-        File.Copy(Path.Combine(module, "ScriptBase.pdb"), Path.Combine(dll, "ScriptBase.pdb.bytes"));
-    }
-
-    public override void Dispose()
-    {
-        ResetSdk();
-        base.Dispose();
-    }
-
-    /// <summary>Not reset by GameTest: the SDK stand-in's record and BaseInstance&lt;PaySdkMgr&gt; (isUseSDK).</summary>
-    static void ResetSdk()
-    {
-        PaySdkStandIn.InitSucceeds = true;
-        PaySdkStandIn.Calls.Clear();
-        typeof(RalriVik.Singleton<PaySdkMgr>).GetField("s_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        CopyModule(Bundle("dll"));
     }
 
     static string FindRepo()
