@@ -21,7 +21,7 @@ namespace SevenZip.Compression.LZMA
     {
         /// <summary>
         /// Copies up to size bytes (all when size is negative) in 64 KiB chunks, calling report (if
-        /// any) after each chunk and once more at the end.
+        /// any) after each chunk; the coders report once more when their output is complete.
         /// </summary>
         public static void Copy(Stream from, Stream to, long size, Action report)
         {
