@@ -51,7 +51,8 @@ public class LoaderTests : GameTest
         Assert.Equal(new[] { 2, 7, 5, 6, 5, 6, 1, 3, 0, 4 }, order);
         long[][] unpacking = events.Where(e => e.m_evtType == 7).Select(e => (long[])e.m_sender).ToArray();
         Assert.True(unpacking.Length > 1);
-        Assert.Equal(size, unpacking.Last()[1]);
+        Assert.All(unpacking, u => Assert.Equal(size, u[1]));
+        Assert.Equal(size, unpacking.Last()[0]);
         Assert.Equal(new[] { new[] { 1, 2 }, new[] { 2, 2 } }, events.Where(e => e.m_evtType == 5).Select(e => (int[])e.m_sender));
         Assert.Equal(new[] { 0.5f, 1f }, events.Where(e => e.m_evtType == 6).Select(e => (float)e.m_sender));
         Assert.All(events.Where(e => e.m_evtType < 5), e => Assert.IsType<TwLoader>(e.m_sender));

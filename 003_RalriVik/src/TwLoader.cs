@@ -47,27 +47,29 @@ namespace RalriVik
             {
                 byte[] bytes = File.ReadAllBytes(pack);
                 long outSize = BitConverter.ToInt64(bytes, 5);
-                long[] progress = new long[] { 0, 0 };
+                long[] progress = new long[] { 0, outSize };
                 MemoryStream output = new MemoryStream();
                 XCommon.ZIP.DecompresFileForPath(output, bytes, (inSize, outDone) =>
                 {
-                    progress = new long[] { inSize, outDone };
+                    progress = new long[] { outDone, outSize };
                 });
-                // The unpacking runs on its own thread; its progress is reported here, a frame at
-                // a time, until all of the output is there.
+                // The unpacking runs on its own thread; its progress ({bytes written, outSize}) is
+                // reported here, a frame at a time, until all of the output is there. UpdateUI
+                // shows it in its next Update, so the last report is left a whole frame on screen.
                 while (true)
                 {
                     long[] cur = progress;
                     FireEvent(TwLoadStatus.解密资源文件, new TwEvtArgs(cur, TwLoadStatus.解密资源文件));
-                    if (cur[1] >= outSize)
+                    yield return null;
+                    if (cur[0] >= outSize)
                     {
                         break;
                     }
-                    yield return null;
                 }
                 XCommon.ZIP.ReadOutFiles(output, Application.persistentDataPath + "/");
                 output.Dispose();
                 PlayerPrefs.SetInt(PACK_PREFS, 1);
+                yield return null;
             }
 
             string[] names = ReadBundleList();
