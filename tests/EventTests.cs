@@ -55,18 +55,28 @@ public class EventTests : GameTest
         ITwScriptEvent.RegisteEvent("ui", 1, h);
         ITwScriptEvent.RegisteEvent("ui", 1, h);
         ITwScriptEvent.RegisteEvent("other", 1, args => got.Add("other"));
+        // A posted handler that posts a reply: it runs once, the reply at the next Update.
+        ITwScriptEvent.RegisteEvent("ui", 2, args =>
+        {
+            got.Add("ask");
+            tracer.FireEventAsync(1, "reply");
+        });
         tracer.FireEvent(1, "now");
         tracer.FireEventAsync(1, "later");
+        tracer.FireEventAsync(2);
         Assert.Equal(new[] { "hnow" }, got);
         TwGameMain.Update();
-        Assert.Equal(new[] { "hnow", "hlater" }, got);
+        Assert.Equal(new[] { "hnow", "hlater", "ask" }, got);
+        TwGameMain.Update();
+        TwGameMain.Update();
+        Assert.Equal(new[] { "hnow", "hlater", "ask", "hreply" }, got);
 
         ITwScriptEvent.UnRegisteEvent("ui", 1, h);
         tracer.FireEvent(1, "gone");
         Assert.Null(ITwScriptEvent.ApplyEvent("ui"));
         ITwScriptEvent.RevertEvent("ui");
         Assert.NotNull(ITwScriptEvent.ApplyEvent("ui"));
-        Assert.Equal(2, got.Count);
+        Assert.Equal(4, got.Count);
     }
 
     [Fact]

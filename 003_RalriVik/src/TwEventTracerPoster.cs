@@ -49,8 +49,11 @@ namespace RalriVik
         /// </summary>
         public static void PostEvent()
         {
-            foreach (TRACERPOSTER_STRUCT evt in listEvent)
+            // The count is taken before the loop, so calls queued by a handler during this pass
+            // run once, at the next PostEvent. Items are always read and removed at index 0.
+            for (int i = listEvent.Count, j = 0; j < i; j++)
             {
+                TRACERPOSTER_STRUCT evt = listEvent[0];
                 try
                 {
                     // Each entry is caught on its own so a throwing handler does not stop later
@@ -61,11 +64,7 @@ namespace RalriVik
                 {
                     TwAssert.CatchException(ex.Message);
                 }
-            }
-            if (listEvent.Count > 0)
-            {
-                // Each queued call runs once, and the queue is emptied after the pass.
-                listEvent.Clear();
+                listEvent.RemoveAt(0);
             }
         }
     };
