@@ -161,25 +161,29 @@ public class DialogTests : UiTest
     }
 
     [Fact]
-    public void SpriteAnimPlaysThePrefixedAtlasFramesUntilRemoved()
+    public void SpriteAnimPlaysThePrefixedAtlasFramesOnceOrLoopingUntilRemoved()
     {
         UIAtlas atlas = Sprite("run2", "idle1", "run1", "run3").atlas;
-        GameObject go = new GameObject("Anim");
-        ITwUIRoot.AddSpriteAnim(go, atlas, "run", 40, false);
-        UISprite s = go.GetComponent<UISprite>();
-        Engine.Step();
+        GameObject once = new GameObject("Once"), looping = new GameObject("Loop");
+        ITwUIRoot.AddSpriteAnim(once, atlas, "run", 25, false);
+        ITwUIRoot.AddSpriteAnim(looping, atlas, "run", 25, true);
+        UISprite s = once.GetComponent<UISprite>(), l = looping.GetComponent<UISprite>();
         var shown = new List<string> { s.spriteName };
+        var shownLoop = new List<string> { l.spriteName };
         RunUntil(() =>
         {
             if (shown[shown.Count - 1] != s.spriteName) shown.Add(s.spriteName);
-            return shown.Count == 4;
+            if (shownLoop[shownLoop.Count - 1] != l.spriteName) shownLoop.Add(l.spriteName);
+            return shownLoop.Count == 5;
         });
-        Assert.Equal(new[] { "run1", "run2", "run3", "run1" }, shown);
-        ITwUIRoot.RemoveSpriteAnim(go);
+        Assert.Equal(new[] { "run1", "run2", "run3", "run1", "run2" }, shownLoop);
+        Assert.Equal(new[] { "run1", "run2", "run3" }, shown);
+        ITwUIRoot.RemoveSpriteAnim(looping);
         Engine.Step();
-        string last = s.spriteName;
+        string last = l.spriteName;
         Engine.Run(0.1f);
-        Assert.Equal(last, s.spriteName);
+        Assert.Equal(last, l.spriteName);
+        Assert.Equal("run3", s.spriteName);
     }
 
     [Fact]

@@ -63,7 +63,7 @@ namespace TwUI
 
         /// <summary>
         /// Plays the atlas sprites whose names start with prefix on target, frameRate frames a
-        /// second; loop plays them back and forth.
+        /// second; loop starts again at the first, else the last one stays.
         /// </summary>
         public static TUISprite AddSpriteAnim(GameObject target, UIAtlas atlas, string prefix, int frameRate, bool loop)
         {
@@ -78,21 +78,21 @@ namespace TwUI
             {
                 tSprite = target.AddComponent<TUISprite>();
             }
-            NGUIFrameAnim anim = target.GetComponent<NGUIFrameAnim>();
+            UISpriteAnimation anim = target.GetComponent<UISpriteAnimation>();
             if (anim == null)
             {
-                anim = target.AddComponent<NGUIFrameAnim>();
+                anim = target.AddComponent<UISpriteAnimation>();
             }
-            anim.m_SpriteName = prefix;
-            anim.m_Interval = 1000f / frameRate;
-            anim.m_Repeat = loop;
+            anim.namePrefix = prefix;
+            anim.framesPerSecond = frameRate;
+            anim.loop = loop;
             anim.RebuildSpriteList();
             return tSprite;
         }
 
         public static void RemoveSpriteAnim(GameObject target)
         {
-            NGUIFrameAnim anim = target.GetComponent<NGUIFrameAnim>();
+            UISpriteAnimation anim = target.GetComponent<UISpriteAnimation>();
             if (anim != null)
             {
                 UnityEngine.Object.Destroy(anim);

@@ -1,5 +1,5 @@
-// Stand-in for NGUI (the UI plug-in): rects, widgets, sprites, atlases, fonts and labels.
-// They keep the values set on them; nothing is drawn.
+// Stand-in for NGUI (the UI plug-in): rects, widgets, sprites, atlases, fonts, labels and sprite
+// animations. They keep the values set on them; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -242,6 +242,64 @@ public class UIAtlas : MonoBehaviour
     public List<string> GetListOfSprites()
     {
         return spriteList.ConvertAll(s => s.name);
+    }
+}
+
+/// <summary>
+/// Plays the atlas sprites whose names start with namePrefix, sorted by name, on the UISprite
+/// beside it, framesPerSecond frames a second of Time.deltaTime. With loop it starts again at the
+/// first frame; without, it stays on the last.
+/// </summary>
+public class UISpriteAnimation : MonoBehaviour
+{
+    public int framesPerSecond = 30;
+    public string namePrefix = "";
+    public bool loop = true;
+
+    UISprite mSprite;
+    List<string> mSpriteNames = new List<string>();
+    int mIndex;
+    float mDelta;
+
+    /// <summary>Gathers the frames again and shows the first.</summary>
+    public void RebuildSpriteList()
+    {
+        mSprite = GetComponent<UISprite>();
+        mSpriteNames.Clear();
+        if (mSprite != null && mSprite.atlas != null)
+        {
+            mSpriteNames = mSprite.atlas.GetListOfSprites().FindAll(n => n.StartsWith(namePrefix, StringComparison.Ordinal));
+            mSpriteNames.Sort(StringComparer.Ordinal);
+        }
+        mIndex = 0;
+        mDelta = 0f;
+        if (mSpriteNames.Count > 0)
+        {
+            mSprite.spriteName = mSpriteNames[0];
+        }
+    }
+
+    void Update()
+    {
+        if (mSpriteNames.Count < 2 || framesPerSecond <= 0)
+        {
+            return;
+        }
+        mDelta += Time.deltaTime;
+        float rate = 1f / framesPerSecond;
+        while (mDelta >= rate)
+        {
+            mDelta -= rate;
+            if (mIndex + 1 < mSpriteNames.Count)
+            {
+                mIndex++;
+            }
+            else if (loop)
+            {
+                mIndex = 0;
+            }
+            mSprite.spriteName = mSpriteNames[mIndex];
+        }
     }
 }
 
