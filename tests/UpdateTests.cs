@@ -10,11 +10,13 @@ public class UpdateTests : StartKit
 
     void Click(string button) => UICamera.Notify(Dialog.m_DialogPanel.transform.Find(button).gameObject, "OnClick", null);
 
+    const string Md5 = "e83ca39a795e57283ec1d12eda0fecd3"; // of "new data", the unpacked file
+
     /// <summary>Server version 2 lists data/a.txt (packed as the server tool does) and ../evil.txt.</summary>
     void ServerWithUpdate()
     {
         WriteFile("server/version.txt", "2|1.0.1");
-        WriteFile("server/change/2.txt", "data/a.txt|5d41|8|1500\r\n../evil.txt|5d41|8|1500");
+        WriteFile("server/change/2.txt", "data/a.txt|" + Md5 + "|8|1500\r\n../evil.txt|" + Md5 + "|8|1500");
         Directory.CreateDirectory(Path.Combine(Server, "rars/data"));
         XCommon.ZIP.CompressFileLZMA(WriteFile("new.txt", "new data"), Path.Combine(Server, "rars/data/a.txt.zip"));
         File.Copy(Path.Combine(Server, "rars/data/a.txt.zip"), Path.Combine(Server, "evil.txt.zip")); // = rars/../evil.txt.zip
@@ -33,6 +35,7 @@ public class UpdateTests : StartKit
         Click("BtnUpdate");
         RunUntil(() => m_GoesOn);
         Assert.Equal("new data", File.ReadAllText(Path.Combine(Persistent, "data/a.txt")));
+        Assert.Equal(UpdateMgr.serverUrl + "rars/data/a.txt.zip", UpdateMgr.getInstance().www.url);
         Assert.False(File.Exists(Path.Combine(Root, "evil.txt")));
         Assert.Equal(2, UpdateMgr.clientCode);
         Assert.Equal("1.0.1", UpdateMgr.clientVersion);
@@ -52,6 +55,51 @@ public class UpdateTests : StartKit
         Assert.False(Dialog.m_DialogPanel.activeSelf);
         Assert.False(File.Exists(Path.Combine(Persistent, "data/a.txt")));
         Assert.Equal(1, UpdateMgr.clientCode);
+    }
+
+    // A file that fails to download fails the update: the version stays and the game goes on.
+    [Theory]
+    [InlineData("missing")]
+    public void BadDownloadFailsUpdateAndGoesOn(string fault)
+    {
+        ServerWithUpdate();
+        string zip = Path.Combine(Server, "rars/data/a.txt.zip");
+        if (fault == "missing") File.Delete(zip);
+        Check();
+        RunUntil(() => Dialog.m_LbTipsText.text == "An update is available");
+
+        Click("BtnUpdate");
+        RunUntil(() => m_GoesOn);
+        Assert.Equal("Update failed", Dialog.m_LbTipsText.text);
+        Assert.False(File.Exists(Path.Combine(Persistent, "data/a.txt")));
+        Assert.Equal(1, UpdateMgr.clientCode);
+    }
+
+    [Fact]
+    public void UpdateWithNoFileToFetchCompletes()
+    {
+        ServerWithUpdate();
+        WriteFile("server/change/2.txt", "../evil.txt|" + Md5 + "|8|1500");
+        Check();
+        RunUntil(() => Dialog.m_LbTipsText.text == "An update is available");
+
+        Click("BtnUpdate");
+        RunUntil(() => m_GoesOn);
+        Assert.Equal("Update complete", Dialog.m_LbTipsText.text);
+        Assert.Equal(2, UpdateMgr.clientCode);
+    }
+
+    // No update is offered with part of its files when one change list fails to load.
+    [Fact]
+    public void MissingChangeListFailsCheck()
+    {
+        ServerWithUpdate();
+        WriteFile("server/version.txt", "3|1.0.3"); // no change/3.txt
+        Check();
+        RunUntil(() => Dialog.m_LbTipsText.text == "Update check failed");
+        Engine.Run(0.5f);
+        Assert.Equal("Update check failed", Dialog.m_LbTipsText.text);
+        Assert.False(Dialog.m_DialogPanel.activeSelf);
     }
 
     [Fact]

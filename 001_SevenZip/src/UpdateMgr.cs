@@ -95,6 +95,7 @@ public class UpdateMgr : MonoBehaviour {
 			}
 			if(!string.IsNullOrEmpty(this.www.error)){
 				_onUpdateHandler(eUpdateStatus.获取版本差异,this.www.error);
+				yield break;
 			}
 			else{
 				_onUpdateHandler(eUpdateStatus.获取版本差异,null);
@@ -131,15 +132,16 @@ public class UpdateMgr : MonoBehaviour {
 			downloadIndex++;
 			currFile = down;
 			_onUpdateHandler(eUpdateStatus.下载新文件,null);
-			string url = serverUrl + "files\\" + currFile.file;
-			if(bCompress) url = serverUrl + "rars\\" + currFile.file + ".zip";
+			string url = serverUrl + "files/" + currFile.file;
+			if(bCompress) url = serverUrl + "rars/" + currFile.file + ".zip";
 			www = new WWW(url);
 			bDownloadFile = true;
 			yield return www;
 			bDownloadFile = false;
 			if(!string.IsNullOrEmpty(www.error)){
 				_onUpdateHandler(eUpdateStatus.下载文件结束,www.error);
-				break;
+				_onUpdateHandler(eUpdateStatus.更新失败,null);
+				yield break;
 			}
 			string savepath = GetFilePath(down.file);
 			string dirpath = Path.GetDirectoryName(savepath);
@@ -151,14 +153,14 @@ public class UpdateMgr : MonoBehaviour {
 				XCommon.SaveFile(www.bytes,savepath);
 			}
 			_onUpdateHandler(eUpdateStatus.下载文件结束,null);
+		}
 
-			//更新工作
-			if(downloadIndex >= sumFiles){
-				clientCode = serverVCode;
-				clientVersion = serverVersion;
-				
-				_onUpdateHandler(eUpdateStatus.更新完成,null);
-			}
+		//更新工作
+		if(downloadIndex >= sumFiles){
+			clientCode = serverVCode;
+			clientVersion = serverVersion;
+			
+			_onUpdateHandler(eUpdateStatus.更新完成,null);
 		}
 	}
 
