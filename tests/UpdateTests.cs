@@ -57,14 +57,19 @@ public class UpdateTests : StartKit
         Assert.Equal(1, UpdateMgr.clientCode);
     }
 
-    // A file that fails to download fails the update: the version stays and the game goes on.
+    // A file that fails to download, or whose unpacked content does not match its md5, fails the
+    // update: nothing is kept, the version stays and the game goes on.
     [Theory]
     [InlineData("missing")]
+    [InlineData("altered")]
+    [InlineData("truncated")]
     public void BadDownloadFailsUpdateAndGoesOn(string fault)
     {
         ServerWithUpdate();
         string zip = Path.Combine(Server, "rars/data/a.txt.zip");
         if (fault == "missing") File.Delete(zip);
+        if (fault == "altered") XCommon.ZIP.CompressFileLZMA(WriteFile("new.txt", "bad data"), zip);
+        if (fault == "truncated") File.WriteAllBytes(zip, File.ReadAllBytes(zip)[..20]);
         Check();
         RunUntil(() => Dialog.m_LbTipsText.text == "An update is available");
 

@@ -146,11 +146,24 @@ public class UpdateMgr : MonoBehaviour {
 			string savepath = GetFilePath(down.file);
 			string dirpath = Path.GetDirectoryName(savepath);
 			if(!Directory.Exists(dirpath)) Directory.CreateDirectory(dirpath);
-			if(bCompress){
-				UnCompressFile(www.bytes,savepath);
+			string error = null;
+			try{
+				if(bCompress){
+					UnCompressFile(www.bytes,savepath);
+				}
+				else{
+					XCommon.SaveFile(www.bytes,savepath);
+				}
+				if(!string.Equals(XCommon.MD5.MD5File(savepath),down.md5,StringComparison.OrdinalIgnoreCase)) error = "MD5 mismatch: " + down.file;
 			}
-			else{
-				XCommon.SaveFile(www.bytes,savepath);
+			catch(Exception e){
+				error = e.Message;
+			}
+			if(null != error){
+				File.Delete(savepath);
+				_onUpdateHandler(eUpdateStatus.下载文件结束,error);
+				_onUpdateHandler(eUpdateStatus.更新失败,null);
+				yield break;
 			}
 			_onUpdateHandler(eUpdateStatus.下载文件结束,null);
 		}
