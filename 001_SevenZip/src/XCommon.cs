@@ -112,12 +112,15 @@ public class XCommon{
 			input.Read(fileLengthBytes, 0, fileLengthBytes.Length);
 			long outSize = BitConverter.ToInt64(fileLengthBytes, 0);
 			
-			coder.SetDecoderProperties(properties);
-			coder.Code(input, output, input.Length, outSize, null);
-			
-			output.Flush();
-			output.Close();
-			input.Close();
+			try{
+				coder.SetDecoderProperties(properties);
+				coder.Code(input, output, input.Length, outSize, null);
+			}
+			finally{
+				output.Flush();
+				output.Close();
+				input.Close();
+			}
 		}
 
 		/// <summary>
