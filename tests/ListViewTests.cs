@@ -80,6 +80,11 @@ public class ListViewTests : UiTest
         Assert.Null(gv.GetItemByIndex(3));
         gv.SetButtom();
         Assert.Equal(1f, gv.GetScrollValue());
+        gv.WaitTimeRefreshAll("w");
+        Assert.Equal("w", items[0].Args.Single());
+        gv.gameObject.SetActive(false);
+        gv.RefreshAll("g");
+        Assert.Equal("g", items[2].Args.Single());
     }
 
     [Fact]
@@ -111,8 +116,8 @@ public class ListViewTests : UiTest
         Assert.Equal(new[] { 1, 1 }, new[] { tv.Count, tv.table.transform.childCount });
         Assert.Null(tv.GetItemByIndex(1));
         tv.gameObject.SetActive(false);
-        tv.RefreshAll();
-        Assert.Equal(0, items[0].Refreshed.Single());
+        tv.RefreshAll("t");
+        Assert.Equal(new object[] { 0, "t" }, new[] { items[0].Refreshed.Single(), items[0].Args.Single() });
     }
 
     [Fact]

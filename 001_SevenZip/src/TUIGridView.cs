@@ -99,14 +99,14 @@ public class TUIGridView : MonoBehaviour
         // once.
         if (!this.gameObject.activeInHierarchy)
         {
-            RefreshAllItem();
+            RefreshAllItem(objs);
         }
         else
         {
             StartCoroutine(RefreshAllItemByCoroutine(objs));
         }
     }
-    public void RefreshAllItem()
+    public void RefreshAllItem(params object[] objs)
     {
         for (int i = 0; i < listItem.Count; i++)
         {
@@ -117,7 +117,7 @@ public class TUIGridView : MonoBehaviour
             }
             else
             {
-                item.Refresh(i);
+                item.Refresh(i, objs);
             }
         }
     }
@@ -227,7 +227,7 @@ public class TUIGridView : MonoBehaviour
     /// <param name="objs"></param>
     public void WaitTimeRefreshAll(params object[] objs)
     {
-        StartCoroutine(IE_RefreshAllItem());
+        StartCoroutine(IE_RefreshAllItem(objs));
     }
     private IEnumerator IE_RefreshAllItem(params object[] objs)
     {

@@ -79,13 +79,13 @@ public class TUITableView : MonoBehaviour
         // Coroutines cannot start on an inactive object, so rows refresh at once in that case.
         if (!gameObject.activeInHierarchy)
         {
-            RefreshAllItem();
+            RefreshAllItem(objs);
             return;
         }
         StartCoroutine(RefreshAllItemByCoroutine(objs));
     }
 
-    public void RefreshAllItem()
+    public void RefreshAllItem(params object[] objs)
     {
         for (int index = 0; index < listItem.Count; index++)
         {
@@ -98,7 +98,7 @@ public class TUITableView : MonoBehaviour
             }
             else
             {
-                item.Refresh(index);
+                item.Refresh(index, objs);
             }
         }
     }
