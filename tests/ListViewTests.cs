@@ -71,6 +71,10 @@ public class ListViewTests : UiTest
         Assert.Equal(2, gv.Count);
         Engine.Step();
         Assert.Equal(3, gv.Count);
+        gv.gameObject.SetActive(false);
+        Engine.Step();
+        gv.gameObject.SetActive(true);
+        gv.SetCount(4);
         RunUntil(() => gv.Count == 4);
         Assert.Equal("G/Item(Clone)4+", items[3].Name);
         gv.SetCount(8);
@@ -111,6 +115,10 @@ public class ListViewTests : UiTest
         Assert.Equal("G/Item(Clone)2+", items[1].Name);
         tv.SetCount(4);
         Assert.Equal(3, tv.Count);
+        tv.gameObject.SetActive(false);
+        Engine.Step();
+        tv.gameObject.SetActive(true);
+        tv.SetCount(4);
         RunUntil(() => tv.Count == 4);
         tv.SetCount(1);
         Assert.Equal(new[] { 1, 1 }, new[] { tv.Count, tv.table.transform.childCount });
@@ -141,5 +149,13 @@ public class ListViewTests : UiTest
         Engine.Step();
         Assert.Equal(new[] { 2, 2 }, new[] { pv.GetCount(), dots.GetDotsCount() });
         Assert.Null(pv.GetItemByIndex(2));
+        pv.SetCount(6);
+        pv.SetCount(1);
+        Engine.Run(0.1f);
+        Assert.Equal(new[] { 1, 1, 1 }, new[] { pv.GetCount(), pv.grid.transform.childCount, dots.GetDotsCount() });
+        pv.SetCount(0);
+        pv.RefreshAll();
+        Engine.Step();
+        Assert.Empty(Log);
     }
 }

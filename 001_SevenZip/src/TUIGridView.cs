@@ -148,9 +148,9 @@ public class TUIGridView : MonoBehaviour
     /// <param name="nCount"></param>
     public void SetCount(int nCount)
     {
-        // Compares with the last requested count, not with Count, so asking for the same number
-        // twice does nothing.
-        if (m_nLastShowItemCount == nCount)
+        // Asking for the same number twice does nothing, unless a staged add was cut short, for
+        // example by deactivating the object, and left fewer items.
+        if (m_nLastShowItemCount == nCount && Count == nCount)
         {
             return;
         }

@@ -119,24 +119,26 @@ public class TUIPageGridView : MonoBehaviour
     /// <param name="nCount"></param>
     public void SetCount(int nCount)
     {
-        if (m_nLastShowItemCount == nCount)
+        if (m_nLastShowItemCount == nCount && Count == nCount)
         {
             return;
         }
 
-        // Works from the last requested count, not from Count, which may still be growing in a
-        // coroutine.
-        if (m_nLastShowItemCount > nCount)
+        // Stops any staged add still running, so it cannot keep adding pages after the new count is
+        // set; the difference is then taken from the pages that exist now.
+        StopAllCoroutines();
+        if (Count > nCount)
         {
-            DestroyPageItem(m_nLastShowItemCount - nCount);
+            DestroyPageItem(Count - nCount);
         }
-        else if (m_nLastShowItemCount < nCount)
+        else if (Count < nCount)
         {
-            AddPageItem(nCount - m_nLastShowItemCount, gameObject.activeInHierarchy);
+            AddPageItem(nCount - Count, gameObject.activeInHierarchy);
         }
         else
         {
             SetTop();
+            m_bItemCountChange = true;
         }
         // Clears the cached page so the next Update reapplies which pages are active.
         m_nCurrentPageIndex = -1;
@@ -178,7 +180,7 @@ public class TUIPageGridView : MonoBehaviour
     {
         int nRefreshBeginIndex = 0;
 
-        while ((m_bItemCountChange) || (nRefreshBeginIndex <= listItem.Count - 1))
+        while (nRefreshBeginIndex <= listItem.Count - 1)
         {
             TUIPageItem item = listItem[nRefreshBeginIndex] as TUIPageItem;
             item.Refresh(nRefreshBeginIndex, objs);
@@ -226,9 +228,8 @@ public class TUIPageGridView : MonoBehaviour
         {
             return;
         }
-        // BeginLoadCount pages are always created at once so the first screen is filled; nCount
-        // should not be below it.
-        AddPageItemByImmediate(BeginLoadCount);
+        // Up to BeginLoadCount pages are created at once so the first screen is filled.
+        AddPageItemByImmediate(nCount < BeginLoadCount ? nCount : BeginLoadCount);
         if (bAddByCoroutine)
         {
             StartCoroutine(AddPageItemByCoroutine(nCount - BeginLoadCount));

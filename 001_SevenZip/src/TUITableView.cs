@@ -138,7 +138,8 @@ public class TUITableView : MonoBehaviour
     /// <param name="nCount"></param>
     public void SetCount(int nCount)
     {
-        if (m_nLastShowItemCount == nCount)
+        // Runs again for the same count when a staged add was cut short, e.g. by deactivation.
+        if (m_nLastShowItemCount == nCount && Count == nCount)
         {
             return;
         }
