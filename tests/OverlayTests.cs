@@ -123,6 +123,22 @@ public class OverlayTests : UiTest
         Assert.Equal(frames, string.Join(" ", shown));
     }
 
+    [Theory]
+    [InlineData("b1", "")]
+    [InlineData("a1", "a1")]
+    public void FrameAnimWithoutFramesOrWithOneRepeatedFrameThrowsNothing(string sprite, string shown)
+    {
+        UISprite s = Sprite(sprite);
+        NGUIFrameAnim f = s.gameObject.AddComponent<NGUIFrameAnim>();
+        f.m_SpriteName = "a";
+        f.RebuildSpriteList();
+        f.m_Interval = 10;
+        f.m_Repeat = true;
+        Engine.Run(0.2f);
+        Assert.Empty(Log);
+        Assert.Equal(shown, s.spriteName);
+    }
+
     [Fact]
     public void AnimEffectScalesFadesAndMovesOnlyWhenPingPongIsSet()
     {

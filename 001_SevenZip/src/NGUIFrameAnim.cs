@@ -44,15 +44,16 @@ class NGUIFrameAnim: MonoBehaviour
 
 	private void onRefsh()
 	{
-		if(m_Sprite)
+		if(m_Sprite && m_SpriteNames.Count > 0)
 		{
-			// Past the end: with m_Repeat the cycle plays back in reverse, otherwise it restarts
-			// at frame 0.
+			// Past the end: with m_Repeat the cycle plays back in reverse from the last frame,
+			// otherwise it restarts at frame 0.
 			if(m_CurrIndex>=m_SpriteNames.Count)
 			{
 				if(m_Repeat)
 				{
 					m_Reve =true;
+					m_CurrIndex=m_SpriteNames.Count-1;
 				}
 				else
 				{
@@ -68,7 +69,6 @@ class NGUIFrameAnim: MonoBehaviour
                 }
 				
 			}
-			// Throws if no sprite matched, since the list is then empty.
 			if(m_CurrIndex<0)m_CurrIndex=0;
 			m_Sprite.spriteName=m_SpriteNames[m_CurrIndex];
 		}
