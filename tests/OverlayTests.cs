@@ -140,7 +140,7 @@ public class OverlayTests : UiTest
     }
 
     [Fact]
-    public void AnimEffectScalesFadesAndMovesOnlyWhenPingPongIsSet()
+    public void AnimEffectScalesFadesAndMovesOnlyWhenMoveIsSet()
     {
         NGUIanimEffect e = Add<NGUIAnimManager>().m_NGUIanimEffect1;
         UISprite s = Add<UISprite>();
@@ -152,13 +152,20 @@ public class OverlayTests : UiTest
         e.Move_From = Vector3.one;
         e.Move_To = new Vector3(3, 0, 0);
         e.AttackScaleUI_Alpha();
+        e.b_Move_PingPong = true;
         e.MovePos();
         Assert.Null(s.GetComponent<TweenPosition>());
-        e.b_Move_PingPong = true;
+        e.b_isMove = true;
+        e.b_Move_PingPong = false;
         e.MovePos();
         Assert.Equal(Vector3.one, s.transform.localPosition);
         RunUntil(() => !e.m_TweenScale.enabled && !e.m_TweenAlpha.enabled && !e.m_TweenPosition.enabled);
         Assert.Equal((new Vector3(2, 2, 2), 0.5f, new Vector3(3, 0, 0)), (s.transform.localScale, s.alpha, s.transform.localPosition));
+        e.b_Move_PingPong = true;
+        e.MovePos();
+        RunUntil(() => s.transform.localPosition.x > 2.5f);
+        RunUntil(() => s.transform.localPosition.x < 1.5f);
+        Assert.True(e.m_TweenPosition.enabled);
     }
 
     [Fact]

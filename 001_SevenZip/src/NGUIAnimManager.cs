@@ -69,8 +69,8 @@ public class NGUIanimEffect
     }
     public void MovePos()
     {
-        // Runs only when b_Move_PingPong is set; b_isMove is not checked.
-        if (G_Target != null && b_Move_PingPong)
+        // Runs only when b_isMove is set; b_Move_PingPong makes it move back and forth.
+        if (G_Target != null && b_isMove)
         {
             // Snaps to the start so the tween does not begin from where the object was left.
             G_Target.transform.localPosition = Move_From;
@@ -79,6 +79,7 @@ public class NGUIanimEffect
             m_TweenPosition.animationCurve = m_MoveCurve; ;
             m_TweenPosition.from = Move_From;
             m_TweenPosition.to = Move_To;
+            m_TweenPosition.style = b_Move_PingPong ? UITweener.Style.PingPong : UITweener.Style.Once;
 
         }
     }
