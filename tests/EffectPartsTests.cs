@@ -49,6 +49,20 @@ public class EffectPartsTests : GameTest
     }
 
     [Fact]
+    public void SortingOrderSkipsANullRendererWithoutShiftingTheBases()
+    {
+        MeshRenderer mesh = new GameObject("Mesh").AddComponent<MeshRenderer>();
+        mesh.sortingOrder = 2;
+        SetSortLayerUI sort = new GameObject("Ui3d").AddComponent<SetSortLayerUI>();
+        sort.m_Renderer = new Renderer[] { null, mesh };
+
+        sort.SetSortingOrder(10);
+        sort.SetSortingOrder(20);
+
+        Assert.Equal(22, mesh.sortingOrder);
+    }
+
+    [Fact]
     public void DeleteTimeDestroysItsObjectAfterItsTime()
     {
         GameObject fx = new GameObject("Fx");

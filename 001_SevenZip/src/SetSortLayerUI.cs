@@ -26,6 +26,10 @@ public class SetSortLayerUI : MonoBehaviour
 			m_SortingOrder = sortingOrder;
 			for (int i = 0; i < m_Renderer.Length; i++) {
 				if (!m_Renderer [i]) {
+					// Keeps the place so each base stays at its renderer's index.
+					if (m_BaseOrder.Count <= i) {
+						m_BaseOrder.Add (0);
+					}
 					continue;
 				}
 				// Each renderer's first-seen sortingOrder is kept as its base, so calls offset
