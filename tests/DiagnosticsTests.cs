@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using RalriVik;
 using UnityEngine;
@@ -99,6 +100,8 @@ public class DiagnosticsTests : GameTest
         Assert.Equal(new[] { "direct" }, Log);
         Assert.False(File.Exists(OutFile));
         Assert.Empty(GUI.Drawn);
+        var queued = (List<string>)typeof(OutLog).GetField("mWriteTxt", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Empty(queued);
     }
 
     [Fact]

@@ -90,9 +90,12 @@ public class OutLog : MonoBehaviour {
 
     void HandleLog(string logString, string stackTrace, LogType type)
     {
-        // Every message is queued for the file. Only errors and exceptions also reach the
-        // on-screen list, as two entries: the message, then the stack trace.
-        mWriteTxt.Add(logString);
+        // Every message is queued for the file while logging is on. Only errors and exceptions
+        // also reach the on-screen list, as two entries: the message, then the stack trace.
+        if (Debuger.EnableLog)
+        {
+            mWriteTxt.Add(logString);
+        }
         if (type == LogType.Error || type == LogType.Exception)
         {
             Log(logString);
