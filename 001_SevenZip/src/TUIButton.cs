@@ -148,11 +148,14 @@ public class TUIButton : TUIControlBase
 
     public void SetBtnSprState(UIButtonColor.State state)
     {
-        // Pressed saves the current normal sprite before swapping in the pressed one. Any other
-        // state restores the saved sprite.
+        // Pressed saves the current normal sprite (unless the pressed one is already shown) before
+        // swapping in the pressed one. Any other state restores the saved sprite.
         if (state == UIButtonColor.State.Pressed)
         {
-            m_sNormalSprite = background;
+            if (background != pressedSprite)
+            {
+                m_sNormalSprite = background;
+            }
             background = pressedSprite;
         }
         else

@@ -46,7 +46,7 @@ public class TestNumberChange : MonoBehaviour {
 			}
 			else
 			{
-				float newrate = Mathf.Pow(rate , 5);
+				float newrate = Mathf.Pow(rate , power);
 				Debug.Log(rate + "  " + newrate);
 				rate = newrate;
 			}
