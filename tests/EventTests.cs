@@ -97,6 +97,22 @@ public class EventTests : GameTest
     }
 
     [Fact]
+    public void ScriptHandlerRemovingALaterOneRunsOnce()
+    {
+        TwEventTracer tracer = ITwScriptEvent.ApplyEvent("ui");
+        TracerHandler second = args => got.Add("second");
+        ITwScriptEvent.RegisteEvent("ui", 1, args =>
+        {
+            got.Add("first");
+            ITwScriptEvent.UnRegisteEvent("ui", 1, second);
+        });
+        ITwScriptEvent.RegisteEvent("ui", 1, second);
+        ITwScriptEvent.RegisteEvent("ui", 1, args => got.Add("third"));
+        tracer.FireEvent(1);
+        Assert.Equal(new[] { "first", "third" }, got);
+    }
+
+    [Fact]
     public void DropTriggerCallsBackOnlyForTaggedObject()
     {
         GameObject dropObj = new GameObject("drop");

@@ -34,13 +34,14 @@ namespace RalriVik
                     int nCount = list.Count;
                     TracerHandler handler = list[i];
                     handler(args);
-                    // If the handler unsubscribed, step the index back by the number removed so
-                    // the next step does not skip the entry that slid into this slot. Example:
-                    // five handlers, handler 2 removes itself, count drops to 4, i goes to 1 and
-                    // then 2, which is the old handler 3.
+                    // If handlers were unsubscribed, go on from this handler's new slot, so no
+                    // entry is skipped and it does not run again; if it removed itself, step the
+                    // index back by the number removed. Example: five handlers, handler 2 removes
+                    // itself, count drops to 4, i goes to 1 and then 2, which is the old handler 3.
                     if (nCount > list.Count)
                     {
-                        i -= (nCount - list.Count);
+                        int at = list.IndexOf(handler);
+                        i = at >= 0 ? at : i - (nCount - list.Count);
                     }
                 }
                 catch (Exception ex)
@@ -104,7 +105,7 @@ namespace RalriVik
             if (!IsRegistEvent(type, handler))
                 return;
             dicEvent[type].Remove(handler);
-            if (dicEvent[type] == null)
+            if (dicEvent[type].Count == 0)
                 dicEvent.Remove(type);
         }
 
