@@ -23,7 +23,7 @@ public class ConfigTests : GameTest
     public void ReadsConfThenLanguageFile(RuntimePlatform platform)
     {
         Application.platform = platform;
-        WriteConfig("conf.conf", "#s", "; comment", "001=Hello", "2\tA=B", "3=\"Quoted\"", "4= spaced ", "5=conf", "#e");
+        WriteConfig("conf.conf", "#s", "; comment", "001=Hello", "2\tA=B", "3=\"Quoted\"", "4= spaced ", "5=conf", "7= \"Q\"", "8=Say \"hi\"", "#e");
         WriteConfig("english.csv", "#s", "5=english", "6={0} of {1}", "#e");
         ITwCoroutine.BindCoroutineClass(new GameObject("host"));
 
@@ -33,6 +33,8 @@ public class ConfigTests : GameTest
         Assert.Equal("A=B", TwKVconfig.GetStrById(2));
         Assert.Equal("Quoted", TwKVconfig.GetStrById(3));
         Assert.Equal("spaced", TwKVconfig.GetStrById(4));
+        Assert.Equal("Q", TwKVconfig.GetStrById(7));
+        Assert.Equal("Say \"hi\"", TwKVconfig.GetStrById(8));
         Assert.Equal("english", TwKVconfig.GetStrById(5));
         Assert.Equal("2 of 5", TwKVconfig.GetStrById(6, 2, 5));
     }
@@ -48,6 +50,17 @@ public class ConfigTests : GameTest
         Assert.True(m_Done);
         Assert.Equal("updated", TwKVconfig.GetStrById(1));
         Assert.Equal("shipped", TwKVconfig.GetStrById(2));
+    }
+
+    [Fact]
+    public void MissingLanguageFileStillFinishes()
+    {
+        Application.systemLanguage = SystemLanguage.French;
+        WriteConfig("conf.conf", "1=conf");
+
+        Init();
+        Assert.True(m_Done);
+        Assert.Equal("conf", TwKVconfig.GetStrById(1));
     }
 
     [Fact]

@@ -138,7 +138,10 @@ namespace RalriVik
                 if (Application.platform != RuntimePlatform.Android)
                 {
                     path = Application.streamingAssetsPath + file;
-                    OnLoad(File.ReadAllLines(path, Encoding.Unicode));
+                    // As on Android, a missing file is logged and still counts as finished.
+                    if (!File.Exists(path))
+                        TwLog.e("can't find {0}", path);
+                    OnLoad(File.Exists(path) ? File.ReadAllLines(path, Encoding.Unicode) : new string[0]);
                 }
                 else
                 {
@@ -222,15 +225,15 @@ namespace RalriVik
                     // "001" parses to 1, so "001" and "1" are the same key. Lines with no int key
                     // or no separator are dropped silently by the empty catch.
                     var key = int.Parse(sValue[0]);
-                    var value = sValue[1];
+                    var value = sValue[1].Trim();
 
-                    if (value.Contains('"'))
+                    if (value.LastIndexOf('"') > 0 && value[0] == '"')
                     {
                         // 001 = "Hello World \t 123456"
                         // 擷取後： Hello World \t 123456
                         var l = value.LastIndexOf('"');
-                        // The quote must be the first character: "\"Hello\"" gives Hello, keeping
-                        // tabs and '=' inside.
+                        // Only a value that starts with a quote is unquoted, up to its last quote:
+                        // "\"Hello\"" gives Hello; quotes inside a value stay.
                         value = value.Substring(1, l - 1);
                     }
 
