@@ -53,6 +53,19 @@ public class ConfigTests : GameTest
     }
 
     [Fact]
+    public void AndroidReadsAnEntryOnTheFirstLine()
+    {
+        Application.platform = RuntimePlatform.Android;
+        WriteConfig("conf.conf", "1=first");
+        WriteConfig("english.csv", "2=b");
+        ITwCoroutine.BindCoroutineClass(new GameObject("host"));
+
+        Init();
+        RunUntil(() => m_Done);
+        Assert.Equal("first", TwKVconfig.GetStrById(1));
+    }
+
+    [Fact]
     public void MissingLanguageFileStillFinishes()
     {
         Application.systemLanguage = SystemLanguage.French;

@@ -178,8 +178,8 @@ namespace RalriVik
             WWW www = new WWW(path);
             yield return www;
             // Split on '\n' only, so a trailing '\r' stays on each line until value.Trim removes
-            // it.
-            var sp = Encoding.Unicode.GetString(www.bytes, 0, www.bytes.Length);
+            // it. The byte-order mark is dropped, as File.ReadAllLines does on the other branches.
+            var sp = Encoding.Unicode.GetString(www.bytes, 0, www.bytes.Length).TrimStart('\uFEFF');
             var lines =sp.Split('\n');
             
             // The error is only logged; the lines are still parsed and the file still counts as
