@@ -161,6 +161,22 @@ public class MapTests : GameTest
     }
 
     [Fact]
+    public void DeletingAPooledObjectDestroysThatOneAndKeepsTheOthers()
+    {
+        var map = new TwMap.TwMap();
+        TwMapPool pool = Singleton<TwMapPool>.Instance;
+        GameObject tree = MapKit.Asset("Tree");
+        MapObj first = map.AddPrefabObj(tree), last = map.AddPrefabObj(tree);
+        map.DelMapObj(first.m_nId);
+        map.DelMapObj(last.m_nId);
+        pool.DelMapObj(first);
+        Engine.Step();
+        Assert.False(first.m_self);
+        Assert.Same(last, pool.PopMapObj(tree));
+        Assert.Null(pool.PopMapObj(tree));
+    }
+
+    [Fact]
     public void PreInitMapObjFillsPoolThenFiresPreloadComplete()
     {
         TwMapPool pool = Singleton<TwMapPool>.Instance;

@@ -25,14 +25,6 @@ namespace TwMap
             m_nHashCode = nHashCode;
         }
 
-        /// <summary>
-        /// Runs on the finalizer thread.
-        /// </summary>
-        ~MapObj()
-        {
-            Destory();
-        }
-
         public virtual MAPOBJ_TYPE GetObjType()
         {
             return MAPOBJ_TYPE.NORMAL;

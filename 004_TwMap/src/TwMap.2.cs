@@ -346,6 +346,10 @@ namespace TwMap
         /// </summary>
         bool b_IsPreloadOver = true;
         /// <summary>
+        /// True while PreloadCouroutine runs, so Update starts only one at a time.
+        /// </summary>
+        bool b_IsPreloading = false;
+        /// <summary>
         /// Both queues are filled and emptied together, so each name pairs with the type queued
         /// alongside it.
         /// </summary>
@@ -354,7 +358,7 @@ namespace TwMap
 
         public void Update()
         {
-            if (b_IsPreloadOver)
+            if (b_IsPreloadOver || b_IsPreloading)
             {
                 return;
             }
@@ -362,6 +366,7 @@ namespace TwMap
             {
                 return;
             }
+            b_IsPreloading = true;
             ITwCoroutine.RunCouroutine(PreloadCouroutine());
         }
 
@@ -396,6 +401,7 @@ namespace TwMap
             }
             // This is set only after both queues are drained.
             b_IsPreloadOver = true;
+            b_IsPreloading = false;
         }
         
         public void AddPreloadObj(string name, MAPOBJ_TYPE type = MAPOBJ_TYPE.NORMAL)

@@ -206,7 +206,12 @@ namespace TwMap
 
         internal void DelMapObj(MapObj obj )
         {
-            PopMapObj(obj.m_nHashCode);
+            int nHash = obj.m_nHashCode;
+            if( dicPoolObj.ContainsKey(nHash) && dicPoolObj[nHash].Remove(obj) && dicPoolObj[nHash].Count <= 0 )
+            {
+                dicPoolObj.Remove(nHash);
+                this.DelBalanceTimes(nHash);
+            }
             obj.Destory();
         }
 
