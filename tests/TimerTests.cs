@@ -55,6 +55,16 @@ public class TimerTests : GameTest
         Assert.True(ITwTimer.After("t", 1, n => got.Add(n)));
     }
 
+    [Fact]
+    public void OneShotRescheduledFromItsCallbackStaysTracked()
+    {
+        bool again = false;
+        Assert.True(ITwTimer.After("t", 1, n => again = ITwTimer.After(n, 100000, m => got.Add(m))));
+        Tick(() => again);
+        Assert.True(Singleton<TwTimer>.Instance.HasTimerByName("t"));
+        Assert.False(ITwTimer.After("t", 1, n => got.Add(n)));
+    }
+
     IEnumerator Count(string name)
     {
         while (true)

@@ -217,10 +217,6 @@ namespace TwShell
                             Repeat(data.strName, data.nSpace, data.tEvent);
                         }
                     }
-                    else
-                    {
-                        listNameTimer.Remove(data.strName);
-                    }
                 }
 
                 listDelTemp.Clear();
