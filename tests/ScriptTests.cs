@@ -94,6 +94,20 @@ public class ScriptTests : GameTest
         Assert.Equal(1, Count(main, "Inits"));
     }
 
+    [Fact]
+    public void InterpretedModuleWithoutCloseIsUninstalled()
+    {
+        TwUtil.bLoadForLSharp = true;
+        string dir = Path.Combine(Streaming, "dll");
+        CopyModule(dir);
+        File.Move(Path.Combine(dir, "ScriptBase.dll.bytes"), Path.Combine(dir, "NoClose.dll.bytes"));
+        File.Move(Path.Combine(dir, "ScriptBase.pdb.bytes"), Path.Combine(dir, "NoClose.pdb.bytes"));
+        ITwScript.LoadFuncModule("dll", new[] { "NoClose" });
+        Assert.Equal(1, Modules.Count);
+        ITwScript.UnInstallModule("NoClose");
+        Assert.Equal(0, Modules.Count);
+    }
+
     [Theory]
     [InlineData(RuntimePlatform.WindowsPlayer, false, "strDll or strPdb is null, ScriptBase")]
     [InlineData(RuntimePlatform.IPhonePlayer, true, "strDll or strMdb is null, ScriptBase")]

@@ -160,6 +160,8 @@ namespace TwShell
             {
                 InstallModule(dllpath,wwwdll.bytes,wwwpdb.bytes);
             }
+            wwwdll.Dispose();
+            wwwpdb.Dispose();
 
 
             if (finshHandle != null)
@@ -170,10 +172,16 @@ namespace TwShell
 
         /// <summary>
         /// Installs from raw bytes and runs the static Initialization of &lt;module&gt;.MainClass.
-        /// The name must not be installed yet, since Dictionary.Add throws on a duplicate.
+        /// A second install of the same name is refused with a log.
         /// </summary>
         private void InstallModule(string strModule, byte[] dllbytes, byte[] pdbbytes)
         {
+            if (IsInstallModule(strModule))
+            {
+                Debug.LogError("Has Install Module " + strModule);
+                return;
+            }
+
             string strDll = strModule + ".dll.bytes";
             string strPdb = strModule + ".pdb.bytes";
 
@@ -474,7 +482,8 @@ namespace TwShell
                 if (LSharpMode)
                 {
                     CLRSharp.IMethod myMethodInfo = dicModule[strModule].clrtype.GetMethod("Close", null);
-                    myMethodInfo.Invoke(context, null, null);
+                    if (myMethodInfo != null)
+                        myMethodInfo.Invoke(context, null, null);
                 }
                 else
                 {

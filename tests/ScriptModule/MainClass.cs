@@ -27,3 +27,14 @@ namespace ScriptBase
         public void SetItemPanel(string name, GameObject go) { Calls += "Panel " + name + " " + go.name + ";"; }
     }
 }
+
+namespace NoClose
+{
+    /// <summary>
+    /// A module without Close, installed from a copy of this assembly named NoClose.
+    /// </summary>
+    public static class MainClass
+    {
+        public static void Initialization() { }
+    }
+}
