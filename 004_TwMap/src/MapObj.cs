@@ -25,6 +25,14 @@ namespace TwMap
             m_nHashCode = nHashCode;
         }
 
+        /// <summary>
+        /// Runs on the finalizer thread.
+        /// </summary>
+        ~MapObj()
+        {
+            Destory();
+        }
+
         public virtual MAPOBJ_TYPE GetObjType()
         {
             return MAPOBJ_TYPE.NORMAL;

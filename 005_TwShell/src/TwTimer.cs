@@ -217,6 +217,10 @@ namespace TwShell
                             Repeat(data.strName, data.nSpace, data.tEvent);
                         }
                     }
+                    else if (!listEvent.Exists(e => e.strName == data.strName))
+                    {
+                        listNameTimer.Remove(data.strName);
+                    }
                 }
 
                 listDelTemp.Clear();
