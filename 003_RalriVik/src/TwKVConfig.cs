@@ -139,9 +139,10 @@ namespace RalriVik
                 {
                     path = Application.streamingAssetsPath + file;
                     // As on Android, a missing file is logged and still counts as finished.
-                    if (!File.Exists(path))
+                    bool bHas = File.Exists(path);
+                    if (!bHas)
                         TwLog.e("can't find {0}", path);
-                    OnLoad(File.Exists(path) ? File.ReadAllLines(path, Encoding.Unicode) : new string[0]);
+                    OnLoad(bHas ? File.ReadAllLines(path, Encoding.Unicode) : new string[0]);
                 }
                 else
                 {
