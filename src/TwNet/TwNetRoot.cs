@@ -1,13 +1,3 @@
-namespace RalriVik
-{
-    /// <summary>
-    /// Data read from a connection, carried by TwNetReadEvtArgs.
-    /// </summary>
-    public class TwNetData
-    {
-    }
-}
-
 namespace TwNet
 {
     /// <summary>
