@@ -220,19 +220,19 @@ public class TUITableView : MonoBehaviour
         // Taken before the add; the name suffix is 1-based, e.g. the fourth row becomes name +
         // "4".
         int nGridIndex = listItem.Count;
-        GameObject xform = (GameObject)NGUITools.AddChild(table.gameObject, itemPrefab);
-        xform.SetActive(true);
+        GameObject child = NGUITools.AddChild(table.gameObject, itemPrefab);
+        child.SetActive(true);
         if (ItemYAxis != 0)
         {
-            xform.transform.position = new Vector3(0, ItemYAxis, 0);
+            child.transform.position = new Vector3(0, ItemYAxis, 0);
         }
-        xform.name += ++nGridIndex;
+        child.name += ++nGridIndex;
         // If the factory returns null the object stays a child but is not tracked, and Count does
         // not grow.
         TUIGridItem item = onCreateItem();
         if (item != null)
         {
-            item.SetItemPanel(xform.name, xform);
+            item.SetItemPanel(child.name, child);
             item.InitGridItem();
             listItem.Add(item);
         }
