@@ -58,15 +58,15 @@ public class TUINumber : TUIControlBase
         }
 
         //设置位置
-        float xx = -allWidth / 2;
+        float startX = -allWidth / 2;
         // Running offset; for example, widths 10 and 14 give a start of -12 and positions -12 and
         // -2.
-        float yy = 0;
+        float offset = 0;
         for (int i = 0; i < value.Length; i++)
         {
             UISprite num = listNumbers[i];
-            num.transform.localPosition = new Vector2(xx + yy, 0);
-            yy += num.width;
+            num.transform.localPosition = new Vector2(startX + offset, 0);
+            offset += num.width;
         }
     }
 
