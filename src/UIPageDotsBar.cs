@@ -6,7 +6,7 @@ public class UIPageDotsBar : MonoBehaviour
     /// <summary>
     /// Shared UIToggle group id, so switching one dot on switches the others off.
     /// </summary>
-    private const int kToggleIndex = 100;
+    private const int kToggleGroup = 100;
 
     [SerializeField]
     private GameObject dotTemplate;
@@ -21,7 +21,7 @@ public class UIPageDotsBar : MonoBehaviour
     public void CreateDot(int index)
     {
         GameObject go = NGUITools.AddChild(dotsGrid.gameObject, dotTemplate);
-        go.GetComponent<UIToggle>().group = kToggleIndex;
+        go.GetComponent<UIToggle>().group = kToggleGroup;
         go.SetActive(true);
         // Appends the index to the cloned name.
         go.name += index;
@@ -90,29 +90,29 @@ public class UIPageDotsBar : MonoBehaviour
         if (nPageItemCount < 0)
             return;
 
-        int nSpottyCount = dots.Count;
+        int nDotCount = dots.Count;
 
         // 相等的话简单地刷下位置
-        if (nSpottyCount == nPageItemCount)
+        if (nDotCount == nPageItemCount)
         {
             Reposition();
             return;
         }
 
-        if (nPageItemCount > nSpottyCount)      //差异时，循环间隔和滚动范围不会变化,需要增加水珠
+        if (nPageItemCount > nDotCount)      //差异时，循环间隔和滚动范围不会变化,需要增加水珠
         {
-            int deltaCount = nPageItemCount - nSpottyCount;
-            int nCreateIndex = nSpottyCount;
+            int deltaCount = nPageItemCount - nDotCount;
+            int nCreateIndex = nDotCount;
             for (int ii = 0; ii < deltaCount; ++ii)
             {
                 CreateDot(nCreateIndex + ii);
             }
         }
-        else                                    //nSpottyCount > delegateCount 需要移除水珠
+        else                                    //nDotCount > nPageItemCount 需要移除水珠
         {
-            int deltaCount = nSpottyCount - nPageItemCount;
+            int deltaCount = nDotCount - nPageItemCount;
             // Removes dots from the last one backwards so lower indices stay valid.
-            int nDestoryIndex = nSpottyCount - 1;
+            int nDestoryIndex = nDotCount - 1;
             for (int ii = 0; ii < deltaCount; ++ii)
             {
                 DestoryDot(nDestoryIndex - ii);
