@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class DragDropItemClip : UIDragDropItem {
     UIPanel mParentPanel, mDragPanel;
-    UIDrawCall.Clipping mTempCliping;
+    UIDrawCall.Clipping mSavedClipping;
 
     protected override void Start()
     {
@@ -24,7 +24,7 @@ public class DragDropItemClip : UIDragDropItem {
     {
         base.OnDragDropStart();
         // Saved here so OnDragDropEnd restores the original clipping mode.
-        mTempCliping = mParentPanel.clipping;
+        mSavedClipping = mParentPanel.clipping;
         mParentPanel.clipping = UIDrawCall.Clipping.None;
     }
 
@@ -32,6 +32,6 @@ public class DragDropItemClip : UIDragDropItem {
     {
         base.OnDragDropEnd();
 
-        mParentPanel.clipping = mTempCliping;
+        mParentPanel.clipping = mSavedClipping;
     }
 }
