@@ -425,7 +425,7 @@ public class TUIGridView : MonoBehaviour
         {
             // The bar value is the index over the last index; for example, index 2 of 5 items
             // gives 0.5.
-            m_scorllBar.value = (float)nIndex / (float)(nChildCount - 1);
+            m_scorllBar.value = (float)nIndex / (nChildCount - 1);
         }
 
         m_scrollView.UpdatePosition();

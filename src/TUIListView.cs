@@ -268,7 +268,7 @@ public class TUIListView : MonoBehaviour
         else
         {
             // For example, index 1 of 3 items gives a bar value of 0.5.
-            scorllBar.value = (float)nIndex / (float)(nChildCount - 1);
+            scorllBar.value = (float)nIndex / (nChildCount - 1);
         }
 
         scrollView.UpdatePosition();

@@ -357,7 +357,7 @@ public class TUIPageGridView : MonoBehaviour
         }
         else
         {
-            scorllBar.value = (float)nIndex / (float)(nChildCount - 1);
+            scorllBar.value = (float)nIndex / (nChildCount - 1);
         }
 
         scrollView.UpdatePosition();
