@@ -206,9 +206,9 @@ public class TUIDialog : TUIBase
     /// <summary>
     /// 播放动画
     /// </summary>
-    public virtual void PlayAnimation(AnimationClip AniControl,string strAnimationName)
+    public virtual void PlayAnimation(AnimationClip clip,string strAnimationName)
     {
-        m_DlgAnima.AddClip(AniControl, strAnimationName);
+        m_DlgAnima.AddClip(clip, strAnimationName);
         m_DlgAnima.Play(strAnimationName);
 
         // An existing entry keeps its flag, so replaying a tracked clip does not reset it to
