@@ -29,7 +29,7 @@ public class GameMain : MonoBehaviour
         // Read by FpsShow.Start, so it must be set in Awake and not later.
         FpsShow.nEnabled = nFps;
 
-        Screen.sleepTimeout = Screen.sleepTimeout = SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         // Keeps this object across scene loads, because it drives the game loop.
         DontDestroyOnLoad(this);
 
