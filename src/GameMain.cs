@@ -128,11 +128,11 @@ public class GameMain : MonoBehaviour
 
         // Config keys 90 and 91 enable the log and the overlay only when the value is exactly "1".
         // This also overrides the debug log setting chosen in Awake.
-        bool b = TwKVconfig.GetStrById(90) == "1" ? true : false;
-        OutLog.Instance.enabled = b;
+        bool bLog = TwKVconfig.GetStrById(90) == "1" ? true : false;
+        OutLog.Instance.enabled = bLog;
         FpsShow.Instance.enabled = TwKVconfig.GetStrById(91) == "1" ? true : false;
 
-        Debuger.EnableLog = b;
+        Debuger.EnableLog = bLog;
         // On mobile, key 92 must parse as an integer, or int.Parse throws. Other platforms are
         // fixed at 100.
         Application.targetFrameRate = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer ? int.Parse(TwKVconfig.GetStrById(92)) : 100;
