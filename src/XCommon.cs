@@ -136,7 +136,7 @@ public class XCommon{
 			MemoryStream output = (MemoryStream)param[0];
 			byte[] inbytes = (byte[])param[1];
 			Action<long, long> progressCallback = (Action<long, long>)param[2];
-			#region London
+			#region Decompress
 			Decoder coder = new Decoder();
 			System.IO.Stream input = new MemoryStream(inbytes);
 
