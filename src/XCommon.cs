@@ -41,7 +41,7 @@ public class XCommon{
 	/// <summary>
 	/// 16进制字符串转字节数组
 	/// </summary>
-	private static byte[] strToToHexByte(string hexString) {
+	private static byte[] strToHexByte(string hexString) {
 		hexString = hexString.Replace(" ", string.Empty);
 		if((hexString.Length % 2) != 0) {
 			hexString += " ";
