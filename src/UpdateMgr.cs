@@ -43,8 +43,7 @@ public class UpdateMgr : MonoBehaviour {
 
 	public static string clientVersion {
 		get {
-			string str = PlayerPrefs.GetString(VersionPrefs);
-			return str;
+			return PlayerPrefs.GetString(VersionPrefs);
 		}
 		set {
 			PlayerPrefs.SetString(VersionPrefs, value);
@@ -83,8 +82,7 @@ public class UpdateMgr : MonoBehaviour {
 		serverVersion = text[1];
 		serverVCode = ver;
 		checkUpdate = false;
-		var currVer = clientCode;
-		if(serverVCode > currVer) checkUpdate = true;
+		if(serverVCode > clientCode) checkUpdate = true;
 
 		updateFiles.Clear();
 		var vi = UpdateMgr.clientCode + 1;
