@@ -180,7 +180,7 @@ public class UpdateUI : MonoBehaviour {
 		StartCoroutine(LoadConfigJuge());
 	}
 
-	IEnumerator LoadConfigJuge(){;
+	IEnumerator LoadConfigJuge(){
 		yield return new WaitForSeconds(0.2f);
 		TwKVconfig.Init(()=>{
 			var pt = Application.platform;
@@ -192,8 +192,7 @@ public class UpdateUI : MonoBehaviour {
 
 	void onProgress(float progress){
 		tipsText = TwKVconfig.GetStrById(1307);
-		var str = TwKVconfig.GetStrById(1308,UpdateMgr.getInstance().currFile.file,(int)(progress * 100),UpdateMgr.getInstance().downloadIndex,UpdateMgr.getInstance().sumFiles);
-		progressText = str;
+		progressText = TwKVconfig.GetStrById(1308,UpdateMgr.getInstance().currFile.file,(int)(progress * 100),UpdateMgr.getInstance().downloadIndex,UpdateMgr.getInstance().sumFiles);
 	}
 
 	IEnumerator OnStartChecked(string url){
@@ -264,9 +263,7 @@ public class UpdateUI : MonoBehaviour {
 				if(UpdateMgr.getInstance().checkUpdate){
 					tipsText = TwKVconfig.GetStrById(1311);
 					var filessize = UpdateMgr.getInstance().updateFiles.Sum((p)=>{return p.sizecmp;});
-					string szFormat = GetFileSizeFormat(filessize);
-					var updateinfo = TwKVconfig.GetStrById(1312,UpdateMgr.getInstance().serverVersion,szFormat);
-					m_LbDialogTipsText.text = updateinfo;
+					m_LbDialogTipsText.text = TwKVconfig.GetStrById(1312,UpdateMgr.getInstance().serverVersion,GetFileSizeFormat(filessize));
 					m_DialogPanel.gameObject.SetActive(true);
 				}
 				else{
