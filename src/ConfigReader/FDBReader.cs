@@ -59,7 +59,7 @@ namespace ConfigReader
         /// </summary>
         public int read_int()
         {
-            int value = BitConverter.ToInt32(_buf, _idx); ;
+            int value = BitConverter.ToInt32(_buf, _idx);
             _idx += 4;
             return value;
         }
