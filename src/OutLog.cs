@@ -78,8 +78,7 @@ public class OutLog : MonoBehaviour {
                                         + System.DateTime.Now.Hour + ":"
                                         + System.DateTime.Now.Minute + ":"
                                         + System.DateTime.Now.Second + "] ";
-                    string finalWriteMsg = dateNow + temp[i];
-                    writer.WriteLine(finalWriteMsg);
+                    writer.WriteLine(dateNow + temp[i]);
                 }
                 // Remove deletes the first equal string, so duplicate messages are removed one per
                 // iteration.
