@@ -257,8 +257,7 @@ public class XCommon{
 		}
 		public static string MD5File(System.IO.Stream stream)
 		{
-			byte[] retVal = HashData(stream, "md5");
-			return ByteArrayToHexString(retVal);
+			return ByteArrayToHexString(HashData(stream, "md5"));
 		}
 		
 		public static string SHA1File(string fileName)
