@@ -41,7 +41,7 @@ public class XCommon{
 	/// <summary>
 	/// 16进制字符串转字节数组
 	/// </summary>
-	private static byte[] strToToHexByte(string hexString) {
+	private static byte[] strToHexByte(string hexString) {
 		hexString = hexString.Replace(" ", string.Empty);
 		if((hexString.Length % 2) != 0) {
 			hexString += " ";
@@ -136,7 +136,7 @@ public class XCommon{
 			MemoryStream output = (MemoryStream)param[0];
 			byte[] inbytes = (byte[])param[1];
 			Action<long, long> progressCallback = (Action<long, long>)param[2];
-			#region London
+			#region Decompress
 			Decoder coder = new Decoder();
 			System.IO.Stream input = new MemoryStream(inbytes);
 
@@ -257,8 +257,7 @@ public class XCommon{
 		}
 		public static string MD5File(System.IO.Stream stream)
 		{
-			byte[] retVal = HashData(stream, "md5");
-			return ByteArrayToHexString(retVal);
+			return ByteArrayToHexString(HashData(stream, "md5"));
 		}
 		
 		public static string SHA1File(string fileName)
