@@ -10,7 +10,7 @@ using UnityEngine;
 [RequireComponent(typeof(EffectBornPoint))]
 public class Model : MonoBehaviour
 {
-    private Shader[] strShaderTypeBases;
+    private Shader[] m_BaseShaders;
   
     public List<ModelPart> m_HeroBodyList = new List<ModelPart>();
  
@@ -38,7 +38,7 @@ public class Model : MonoBehaviour
             // Reading .material gives each renderer its own material instance.
             shader.Add(skin.material.shader);
         }
-        strShaderTypeBases = shader.ToArray();
+        m_BaseShaders = shader.ToArray();
 
         if (m_HeroBodyList.Count > 0)
         {
@@ -117,7 +117,7 @@ public class Model : MonoBehaviour
         }
         GameObject obj = (GameObject)ITwLoader.LoadAsset("prefab", modelName);
         if (obj == null) return null;
-        GameObject obj1 = GameObject.Instantiate(obj) as GameObject;
+        GameObject obj1 = GameObject.Instantiate(obj);
         // Local transform is reset so the instance sits exactly on the mount point at its prefab
         // scale.
         obj1.transform.parent = parent.transform;
