@@ -12,8 +12,8 @@ public class MoreInfoShow : MonoBehaviour {
     /// <summary>
     /// -1 marks the label's start position as not captured yet.
     /// </summary>
-    private float bpx = -1;
-    private float bpy = -1;
+    private float basePosX = -1;
+    private float basePosY = -1;
 
     public static List<GameObject> mPools = new List<GameObject>();
 
@@ -45,8 +45,8 @@ public class MoreInfoShow : MonoBehaviour {
     /// </summary>
     public void ResetPos()
     {
-        posX = bpx;
-        posY = bpy;
+        posX = basePosX;
+        posY = basePosY;
     }
 
     /// <summary>
@@ -61,10 +61,10 @@ public class MoreInfoShow : MonoBehaviour {
     void Awake()
     {
         // Captures only once, so a reused object keeps its first offset.
-        if (bpx == -1)
+        if (basePosX == -1)
         {
-            bpx = m_InfoLabel.transform.localPosition.x;
-            bpy = m_InfoLabel.transform.localPosition.y;
+            basePosX = m_InfoLabel.transform.localPosition.x;
+            basePosY = m_InfoLabel.transform.localPosition.y;
         }
     }
 
