@@ -19,10 +19,10 @@ class NGUIFrameAnim: MonoBehaviour
 	/// <summary>
 	/// Frame timing uses wall-clock time, so it ignores Time.timeScale.
 	/// </summary>
-	private DateTime m_lateTime;
+	private DateTime m_LastFrameTime;
 
 	private UISprite m_Sprite;
-	private bool m_Reve=false;
+	private bool m_Reverse=false;
 
 	/// <summary>
 	/// Frames are atlas sprites whose names start with m_SpriteName, sorted by name.
@@ -36,13 +36,13 @@ class NGUIFrameAnim: MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
-		this.m_lateTime=DateTime.Now;
+		this.m_LastFrameTime=DateTime.Now;
 		this.m_CurrIndex=0;
-		m_Reve=false;
-		onRefsh();
+		m_Reverse=false;
+		Refresh();
 	}
 
-	private void onRefsh()
+	private void Refresh()
 	{
 		if(m_Sprite && m_SpriteNames.Count > 0)
 		{
@@ -52,7 +52,7 @@ class NGUIFrameAnim: MonoBehaviour
 			{
 				if(m_Repeat)
 				{
-					m_Reve =true;
+					m_Reverse =true;
 					m_CurrIndex=m_SpriteNames.Count-1;
 				}
 				else
@@ -115,9 +115,9 @@ class NGUIFrameAnim: MonoBehaviour
 			// Set to -1 so the step below lands on frame 0.
 			m_CurrIndex = -1;
         }
-		if((DateTime.Now-m_lateTime).TotalMilliseconds>m_Interval)
+		if((DateTime.Now-m_LastFrameTime).TotalMilliseconds>m_Interval)
 		{
-			this.m_CurrIndex += m_Reve?-1:1;
+			this.m_CurrIndex += m_Reverse?-1:1;
 			if(m_Repeat)
 			{
 				if(m_CurrIndex>=m_SpriteNames.Count)
@@ -125,16 +125,16 @@ class NGUIFrameAnim: MonoBehaviour
 					// Bounces back from the end, e.g. with 5 frames index 5 becomes 3 and the play
 					// order reverses.
 					m_CurrIndex-=2;
-					m_Reve=true;
+					m_Reverse=true;
 				}
 				else if(m_CurrIndex<0)
 				{
 					m_CurrIndex+=2;
-					m_Reve=false;
+					m_Reverse=false;
 				}
 			}
-			this.m_lateTime=DateTime.Now;
-			this.onRefsh();
+			this.m_LastFrameTime=DateTime.Now;
+			this.Refresh();
 		}
 	}
 }
