@@ -130,13 +130,13 @@ public class HurtItem : MonoBehaviour
 	/// </summary>
 	public Vector3 WorldToUI(Vector3 point)
 	{
-		Vector3 UIPoint = Camera.main.WorldToScreenPoint(point);
+		Vector3 screenPoint = Camera.main.WorldToScreenPoint(point);
 
 		Vector3 temp = Vector3.zero;
 		// With no NGUI camera the result is the origin.
 		if (UICamera.currentCamera != null)
 		{
-			temp = UICamera.currentCamera.ScreenToWorldPoint(UIPoint);
+			temp = UICamera.currentCamera.ScreenToWorldPoint(screenPoint);
 		}
 		temp.z = 0f;
 		return temp;
