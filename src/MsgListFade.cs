@@ -128,7 +128,7 @@ public class MsgListFade : MonoBehaviour
                 if (info.mObj)
                 {
                     Vector3 posi = info.mObj.transform.localPosition;
-                    if (Vector2.Distance((Vector2)posi, info.v2ToPos) != 0)
+                    if (Vector2.Distance(posi, info.v2ToPos) != 0)
                     {
                         float x1 = posi.x;
                         // Moves upward only and clamps at the target; x and downward moves are not
