@@ -34,16 +34,16 @@ namespace RalriVik
             // wait for the next PostEvent. Items are always read and removed at index 0.
             for (int i = listEvent.Count, j = 0; j < i; j++)
             {
-                POSTER_STRUCT cD = listEvent[0];
+                POSTER_STRUCT evt = listEvent[0];
 
                 // A throwing handler is logged and the rest of the queue still runs.
                 try
                 {
-                    cD.eHandler(cD.aArgs);
+                    evt.eHandler(evt.aArgs);
                 }
                 catch (Exception e)
                 {
-                    TwAssert.CatchException(cD.eHandler.Method.Name + " " +e.Message);
+                    TwAssert.CatchException(evt.eHandler.Method.Name + " " +e.Message);
                 }
 
                 listEvent.RemoveAt(0);
