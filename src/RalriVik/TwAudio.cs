@@ -203,8 +203,7 @@ namespace RalriVik
         public int Play(string name, Transform parent, float volume = 1.0f, bool loop = false)
         {
             // parent must not be null; its position is read before the call.
-            int nAudioId = this.Play(name, parent.position, volume, loop, parent);
-            return nAudioId;
+            return Play(name, parent.position, volume, loop, parent);
         }
 
 
