@@ -77,7 +77,7 @@ namespace RalriVik
 
         public AudioSource LoadSound(string name)
         {            
-            AudioSource pts = null;
+            AudioSource source = null;
 
             // Returns null, and creates no GameObject, when the asset is missing or is not an
             // AudioClip.
@@ -86,10 +86,10 @@ namespace RalriVik
             if (audioClip != null)
             {
                 GameObject sound = new GameObject("Audio:" + name);
-                pts = sound.AddComponent<AudioSource>();
-                pts.clip = audioClip;                
+                source = sound.AddComponent<AudioSource>();
+                source.clip = audioClip;                
             }
-            return pts;
+            return source;
         }
 
         /// <summary>
@@ -151,17 +151,17 @@ namespace RalriVik
         /// <param name="parent">父類(optional)</param>
         public int Play(string name, Vector3 pos, float volume = 1.0f, bool loop = false, Transform parent = null)
         {
-            AudioSource pts = null;
+            AudioSource source = null;
             // Unpooled names load a fresh object every call. A clone made by Instantiate has no
             // parent, so it is active even though the template sits under the inactive pool.
             if(!m_dicAudioPool.ContainsKey(name))          
-                pts = LoadSound(name);
+                source = LoadSound(name);
             else
-                pts = GameObject.Instantiate(m_dicAudioPool[name]);
+                source = GameObject.Instantiate(m_dicAudioPool[name]);
 
-            if (pts)
+            if (source)
             {
-                GameObject sound = pts.gameObject;
+                GameObject sound = source.gameObject;
                 sound.transform.position = pos;
 
                 if (parent)
@@ -169,15 +169,15 @@ namespace RalriVik
                     sound.transform.parent = parent;
                 }
                 
-                pts.volume = volume;
-                pts.loop = loop;
-                pts.Play();
+                source.volume = volume;
+                source.loop = loop;
+                source.Play();
 
                 // One-shot sounds destroy themselves after the clip length; looping sounds live
                 // until Stop is called with their id.
                 if (!loop)
                 {                 
-                    GameObject.Destroy(sound, pts.clip.length);//當音效結束時，摧毀物件
+                    GameObject.Destroy(sound, source.clip.length);//當音效結束時，摧毀物件
                 }
                 else
                 {
