@@ -58,13 +58,13 @@ namespace RalriVik
         }
 
         /// <summary>
-        /// 停止iEnumer的 Coroutine
+        /// 停止routine的 Coroutine
         /// </summary>
-        /// <param name="iEnumer"></param>
-        public static void StopCorutines(UnityEngine.Coroutine iEnumer)
+        /// <param name="routine"></param>
+        public static void StopCorutines(UnityEngine.Coroutine routine)
         {
             if (coroutine)
-                coroutine.StopCoroutine(iEnumer);
+                coroutine.StopCoroutine(routine);
         }
     }
 }
