@@ -21,8 +21,7 @@ namespace RalriVik
 
         public static string GetStackInfo()
         {
-            var st = new StackTrace();
-            return st.ToString();
+            return new StackTrace().ToString();
         }
     }
 }
