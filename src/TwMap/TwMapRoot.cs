@@ -215,25 +215,24 @@ namespace TwMap
                 TwLog.e("load asset error, name is " + strScene);
                 return;
             }
-            Stream fs = new MemoryStream(ta.bytes);
-            BinaryReader bw = new BinaryReader(fs);
+            BinaryReader reader = new BinaryReader(new MemoryStream(ta.bytes));
 
             int size = ta.bytes.Length;
 
             if (size > 0)
             {
-                while (bw.PeekChar() > -1)
+                while (reader.PeekChar() > -1)
                 {
                     // This is the percent of bytes read, taken before each record and once more
                     // after the last one.
-                    progress = (float)bw.BaseStream.Position / size * 100;
-                    string cname = bw.ReadString();
-                    string name = bw.ReadString();
-                    string tag = bw.ReadString();
-                    string parentname = bw.ReadString();
-                    Vector3 pos = GetVector3ByInt32(bw);
-                    Vector3 scale = GetVector3(bw);
-                    Vector3 rort = GetVector3(bw);
+                    progress = (float)reader.BaseStream.Position / size * 100;
+                    string cname = reader.ReadString();
+                    string name = reader.ReadString();
+                    string tag = reader.ReadString();
+                    string parentname = reader.ReadString();
+                    Vector3 pos = GetVector3ByInt32(reader);
+                    Vector3 scale = GetVector3(reader);
+                    Vector3 rotation = GetVector3(reader);
                     GameObject parentobj = null;
                     if (parentname != "noparent")
                     {
@@ -249,7 +248,7 @@ namespace TwMap
                     UnityEngine.Object asset = ITwLoader.LoadAsset(tag, name);
                     if (asset)
                     {
-                        GameObject go = UnityEngine.Object.Instantiate(asset, pos, Quaternion.Euler(rort)) as GameObject;
+                        GameObject go = UnityEngine.Object.Instantiate(asset, pos, Quaternion.Euler(rotation)) as GameObject;
                         go.transform.localScale = scale;
                         go.name = cname;
                         if (parentname != "noparent")
@@ -274,7 +273,7 @@ namespace TwMap
                         TwLog.e("can't find prefab, name is " + name + " tag is " + tag);
                     }
                 }
-                progress = (float)bw.BaseStream.Position / size * 100;
+                progress = (float)reader.BaseStream.Position / size * 100;
             }
         }
 
@@ -292,22 +291,22 @@ namespace TwMap
             MapAvater newUserType = (MapAvater)ITwMapRoot.GetCurrentMap().GetMapObj(avater.m_nId);
             return newUserType;
         }
-        public static Vector3 GetVector3(BinaryReader bw)
+        public static Vector3 GetVector3(BinaryReader reader)
         {
             // Int16 hundredths cover -327.68 to 327.67; for example, 150 reads as 1.5.
-            float x = ((float)bw.ReadInt16()) / 100.0f;
-            float y = ((float)bw.ReadInt16()) / 100.0f;
-            float z = ((float)bw.ReadInt16()) / 100.0f;
+            float x = reader.ReadInt16() / 100.0f;
+            float y = reader.ReadInt16() / 100.0f;
+            float z = reader.ReadInt16() / 100.0f;
             return new Vector3(x, y, z);
         }
 
-        public static Vector3 GetVector3ByInt32(BinaryReader bw)
+        public static Vector3 GetVector3ByInt32(BinaryReader reader)
         {
             // Int32 hundredths reach far beyond the Int16 range; for example, 12345 reads as
             // 123.45.
-            float x = ((float)bw.ReadInt32()) / 100.0f;
-            float y = ((float)bw.ReadInt32()) / 100.0f;
-            float z = ((float)bw.ReadInt32()) / 100.0f;
+            float x = reader.ReadInt32() / 100.0f;
+            float y = reader.ReadInt32() / 100.0f;
+            float z = reader.ReadInt32() / 100.0f;
             return new Vector3(x, y, z);
         }
 
