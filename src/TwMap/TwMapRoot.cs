@@ -280,16 +280,14 @@ namespace TwMap
         public static MapAvater mapAvater(int id)
         {
             // This is a direct cast, so it throws if the object under id isn't a MapAvater.
-            MapAvater avater = (MapAvater)ITwMapRoot.GetCurrentMap().GetMapObj(id);
-            return avater;
+            return (MapAvater)ITwMapRoot.GetCurrentMap().GetMapObj(id);
         }
 
         public static MapAvater mapAvater(GameObject prefab, MAPOBJ_TYPE type = MAPOBJ_TYPE.AVATER)
         {
-            MapObj avater = ITwMapRoot.GetCurrentMap().AddPrefabObj(prefab, type);
+            MapObj mapObj = ITwMapRoot.GetCurrentMap().AddPrefabObj(prefab, type);
             // This throws if the object stored for the new id isn't a MapAvater.
-            MapAvater newUserType = (MapAvater)ITwMapRoot.GetCurrentMap().GetMapObj(avater.m_nId);
-            return newUserType;
+            return (MapAvater)ITwMapRoot.GetCurrentMap().GetMapObj(mapObj.m_nId);
         }
         public static Vector3 GetVector3(BinaryReader reader)
         {
