@@ -35,9 +35,9 @@ namespace TwMap
         /// </summary>
         public void ResetAll()
         {
-            foreach (KeyValuePair<int, MapObj> var in this.dicMapObj)
+            foreach (KeyValuePair<int, MapObj> pair in this.dicMapObj)
             {
-                var.Value.Destory();
+                pair.Value.Destory();
             }
             this.dicMapObj.Clear();
             this.strDicMapObj.Clear();
@@ -63,22 +63,22 @@ namespace TwMap
             UnityEngine.Object[] allCam = UnityEngine.Object.FindObjectsOfType (typeof(Camera));
             foreach (UnityEngine.Object obj in allCam)
             {
-                Camera var = (Camera)obj;
-                MapCamera mapCam = new MapCamera(var);
+                Camera cam = (Camera)obj;
+                MapCamera mapCam = new MapCamera(cam);
                 // Camera names are the keys, so when two cameras share a name the one found later
                 // replaces the earlier.
-                if( dicMapCamera.ContainsKey(var.transform.name) )
+                if( dicMapCamera.ContainsKey(cam.transform.name) )
                 {
-                    dicMapCamera[var.transform.name] = mapCam;
+                    dicMapCamera[cam.transform.name] = mapCam;
                 }
                 else
                 {
-                    dicMapCamera.Add(var.transform.name, mapCam);
+                    dicMapCamera.Add(cam.transform.name, mapCam);
                 }
 
                 // If several cameras carry the MainCamera tag, the last one found becomes the main
                 // camera.
-                if( var.CompareTag(TwMapTag.m_sMainCamera) )
+                if( cam.CompareTag(TwMapTag.m_sMainCamera) )
                 {
                     this.m_CurrentMain = mapCam;
                     continue;
