@@ -120,7 +120,7 @@ namespace TwMap
         {
             if( dicBalance.ContainsKey(nHash) )
             {
-                // Counts up to RELEASE_TIMES at most. Nothing shown here reads the count.
+                // Counts up to RELEASE_TIMES at most. Nothing else reads the count.
                 dicBalance[nHash] = ++dicBalance[nHash] > RELEASE_TIMES ? RELEASE_TIMES : dicBalance[nHash];
                 return;
             }
@@ -281,7 +281,7 @@ namespace TwMap
             PreLoadInfo info = quePreInfo.Dequeue();
             for (int i = 0; i < info.count; ++i)
             {
-                GameObject bodyObj = UnityEngine.Object.Instantiate(info.prefab) as GameObject;
+                GameObject bodyObj = UnityEngine.Object.Instantiate(info.prefab);
                 if (bodyObj)
                 {
                     MapObj mapObj = null;
