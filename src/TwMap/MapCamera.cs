@@ -275,17 +275,17 @@ namespace TwMap
         {
             if (paths != null)
             {
-                Vector3[] pathtPosList = new Vector3[paths.Length];
+                Vector3[] pathPosList = new Vector3[paths.Length];
                 int nNum = 0;
                 foreach (var path in paths)
                 {
-                    pathtPosList[nNum].x = path.x;
-                    pathtPosList[nNum].y = path.y;
-                    pathtPosList[nNum].z = path.z;
+                    pathPosList[nNum].x = path.x;
+                    pathPosList[nNum].y = path.y;
+                    pathPosList[nNum].z = path.z;
                     nNum++;
                 }
                 Hashtable t = new Hashtable();
-                t.Add("path", pathtPosList);
+                t.Add("path", pathPosList);
                 t.Add("easeType", RalriVik.iTween.EaseType.linear);//运动方式
                 // movetopath makes iTween first travel to the path's start, and orienttopath makes
                 // the camera face along the path.
