@@ -26,7 +26,7 @@ namespace TwUI
 		{
 			CLRSharp_Instance inst;
 			IMethod _Refresh;
-			IMethod _InitListItem;
+			IMethod _InitPageItem;
 			IMethod _SetItemPanel;
 			/// <summary>
 			/// Methods are matched by substring, so a later name containing the same text
@@ -46,8 +46,7 @@ namespace TwUI
 					}
 					if (m.Contains("InitPageItem"))
 					{
-						// InitPageItem is stored in the field named _InitListItem.
-						_InitListItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
+						_InitPageItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
 					}
 					if (m.Contains("SetItemPanel"))
 					{
@@ -65,7 +64,7 @@ namespace TwUI
 			public void InitPageItem()
 			{
 				ThreadContext actx = ThreadContext.activeContext;
-				_InitListItem.Invoke(actx, inst, null);
+				_InitPageItem.Invoke(actx, inst, null);
 			}
 			public void SetItemPanel(string name, GameObject go)
 			{
@@ -135,8 +134,7 @@ namespace TwUI
 		}
 	}
 	/// <summary>
-	/// Same binding as TwPageItemCrossBind, for TUIGridItem; InitGridItem is stored in
-	/// _InitListItem.
+	/// Same binding as TwPageItemCrossBind, for TUIGridItem.
 	/// </summary>
 	class TwGridItemCrossBind : ICrossBind
 	{
@@ -155,7 +153,7 @@ namespace TwUI
 		{
 			CLRSharp_Instance inst;
 			IMethod _Refresh;
-			IMethod _InitListItem;
+			IMethod _InitGridItem;
 			IMethod _SetItemPanel;
 			public Base_IMyType(CLRSharp_Instance inst)
 			{
@@ -170,7 +168,7 @@ namespace TwUI
 					}
 					if (m.Contains("InitGridItem"))
 					{
-						_InitListItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
+						_InitGridItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
 					}
 					if (m.Contains("SetItemPanel"))
 					{
@@ -186,7 +184,7 @@ namespace TwUI
 			public void InitGridItem()
 			{
 				ThreadContext actx = ThreadContext.activeContext;
-				_InitListItem.Invoke(actx, inst, null);
+				_InitGridItem.Invoke(actx, inst, null);
 			}
 			public void SetItemPanel(string name, GameObject go)
 			{
