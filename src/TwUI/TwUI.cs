@@ -42,15 +42,15 @@ namespace TwUI
 				{
 					if (m.Contains("Refresh"))
 					{
-						_Refresh = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
+						_Refresh = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
 					}
 					if (m.Contains("InitPageItem"))
 					{
-						_InitPageItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
+						_InitPageItem = this.inst.type.GetMethod(m, MethodParamList.constEmpty());
 					}
 					if (m.Contains("SetItemPanel"))
 					{
-						_SetItemPanel = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
+						_SetItemPanel = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
 					}
 				}
 			}
@@ -104,15 +104,15 @@ namespace TwUI
 				{
 					if (m.Contains("Refresh"))
 					{
-						_Refresh = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
+						_Refresh = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
 					}
 					if (m.Contains("InitListItem"))
 					{
-						_InitListItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
+						_InitListItem = this.inst.type.GetMethod(m, MethodParamList.constEmpty());
 					}
 					if (m.Contains("SetItemPanel"))
 					{
-						_SetItemPanel = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
+						_SetItemPanel = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
 					}
 				}
 			}
@@ -164,15 +164,15 @@ namespace TwUI
 				{
 					if (m.Contains("Refresh"))
 					{
-						_Refresh = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
+						_Refresh = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
 					}
 					if (m.Contains("InitGridItem"))
 					{
-						_InitGridItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
+						_InitGridItem = this.inst.type.GetMethod(m, MethodParamList.constEmpty());
 					}
 					if (m.Contains("SetItemPanel"))
 					{
-						_SetItemPanel = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
+						_SetItemPanel = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
 					}
 				}
 			}
