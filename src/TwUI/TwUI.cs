@@ -20,9 +20,9 @@ namespace TwUI
 		}
 		public object CreateBind(CLRSharp_Instance inst)
 		{
-			return new Base_IMyType(inst);
+			return new ItemBind(inst);
 		}
-		public class Base_IMyType : TUIPageItem
+		public class ItemBind : TUIPageItem
 		{
 			CLRSharp_Instance inst;
 			IMethod _Refresh;
@@ -33,7 +33,7 @@ namespace TwUI
 			/// overwrites an earlier match. A method that is never found leaves its field null, and
 			/// calling it throws.
 			/// </summary>
-			public Base_IMyType(CLRSharp_Instance inst)
+			public ItemBind(CLRSharp_Instance inst)
 			{
 				ThreadContext actx = ThreadContext.activeContext;
 				this.inst = inst;
@@ -87,15 +87,15 @@ namespace TwUI
 		}
 		public object CreateBind(CLRSharp_Instance inst)
 		{
-			return new Base_IMyType(inst);
+			return new ItemBind(inst);
 		}
-		public class Base_IMyType : TUIListItem
+		public class ItemBind : TUIListItem
 		{
 			CLRSharp_Instance inst;
 			IMethod _Refresh;
 			IMethod _InitListItem;
 			IMethod _SetItemPanel;
-			public Base_IMyType(CLRSharp_Instance inst)
+			public ItemBind(CLRSharp_Instance inst)
 			{
 				ThreadContext actx = ThreadContext.activeContext;
 				this.inst = inst;
@@ -147,15 +147,15 @@ namespace TwUI
 		}
 		public object CreateBind(CLRSharp_Instance inst)
 		{
-			return new Base_IMyType(inst);
+			return new ItemBind(inst);
 		}
-		public class Base_IMyType : TUIGridItem
+		public class ItemBind : TUIGridItem
 		{
 			CLRSharp_Instance inst;
 			IMethod _Refresh;
 			IMethod _InitGridItem;
 			IMethod _SetItemPanel;
-			public Base_IMyType(CLRSharp_Instance inst)
+			public ItemBind(CLRSharp_Instance inst)
 			{
 				ThreadContext actx = ThreadContext.activeContext;
 				this.inst = inst;
