@@ -96,7 +96,7 @@ namespace TwShell
         /// </summary>
         /// <param name="strAbs"></param>
         /// <param name="strModules"></param>
-        public void LoadFuncModule_LSharp(string strAbs, string[] strModules, Action finshHandle = null)
+        public void LoadFuncModuleFromFiles(string strAbs, string[] strModules, Action finshHandle = null)
         {
             // One callback and one counter shared by all coroutines. finshHandle runs once the
             // last load ends, successful or not: with three modules it runs when curLoad reaches
@@ -122,7 +122,7 @@ namespace TwShell
                     };
                 }
 
-                ITwCoroutine.RunCouroutine(LoadCLSharp(strModule, callback));
+                ITwCoroutine.RunCouroutine(LoadModuleFiles(strModule, callback));
             }
         }
 
@@ -130,21 +130,21 @@ namespace TwShell
         /// <summary>
         /// 加载单个脚本模块
         /// </summary>
-        /// <param name="dllpath">模块名</param>
+        /// <param name="strModule">模块名</param>
         /// <param name="finshHandle">完成回调</param>
         /// <returns></returns>
-        private IEnumerator LoadCLSharp(string dllpath, System.Action finshHandle = null)
+        private IEnumerator LoadModuleFiles(string strModule, System.Action finshHandle = null)
         {
             // Reads the files from ScriptDll under Application.dataPath through a file URL. No
             // asset bundle is used.
             string path = "file://";
-            string mUrlDll = path + Application.dataPath + "/ScriptDll/" + dllpath + ".dll.bytes";
+            string mUrlDll = path + Application.dataPath + "/ScriptDll/" + strModule + ".dll.bytes";
             WWW wwwdll = new WWW(mUrlDll);
 
             Debug.Log("TwLoader:" + mUrlDll);
             yield return wwwdll;
 
-            string mUrlPdb = path + Application.dataPath + "/ScriptDll/" + dllpath + ".pdb.bytes";
+            string mUrlPdb = path + Application.dataPath + "/ScriptDll/" + strModule + ".pdb.bytes";
             WWW wwwpdb = new WWW(mUrlPdb);
 
             Debug.Log("TwLoader: " + mUrlPdb);
@@ -158,7 +158,7 @@ namespace TwShell
             }
             else
             {
-                InstallModule(dllpath,wwwdll.bytes,wwwpdb.bytes);
+                InstallModule(strModule,wwwdll.bytes,wwwpdb.bytes);
             }
             wwwdll.Dispose();
             wwwpdb.Dispose();
@@ -275,7 +275,7 @@ namespace TwShell
             if (TwUtil.bLoadForDll)
             {
                 
-                LoadFuncModule_LSharp(DLL_ASSETBUNDLE, strModules, finshHandle);
+                LoadFuncModuleFromFiles(DLL_ASSETBUNDLE, strModules, finshHandle);
                 return;
             }
             
