@@ -183,7 +183,6 @@ namespace TwShell
             }
 
             string strDll = strModule + ".dll.bytes";
-            string strPdb = strModule + ".pdb.bytes";
 
             System.IO.MemoryStream msDll = new System.IO.MemoryStream(dllbytes);
             System.IO.MemoryStream msPdb = new System.IO.MemoryStream(pdbbytes);
@@ -217,8 +216,8 @@ namespace TwShell
                 {
                     // An Initialization failure is reported, but the module is still registered
                     // and updated every frame.
-                    CLRSharp.IMethod itype = type.GetMethod("Initialization", null);
-                    itype.Invoke(context, null, null);
+                    CLRSharp.IMethod method = type.GetMethod("Initialization", null);
+                    method.Invoke(context, null, null);
 
                 }
                 catch (Exception e)
@@ -412,8 +411,8 @@ namespace TwShell
                 CLRSharp.ICLRType type = env.GetType(strClass);
                 try
                 {
-                    CLRSharp.IMethod itype = type.GetMethod("Initialization", null);
-                    itype.Invoke(context, null, null);
+                    CLRSharp.IMethod method = type.GetMethod("Initialization", null);
+                    method.Invoke(context, null, null);
 
                 }
                 catch (Exception e)
