@@ -18,7 +18,7 @@ namespace TwShell
         /// <summary>
         /// Plays a full-screen movie from the read-only data path. Any input cancels it.
         /// </summary>
-        internal void PlayAudio(string strPath)
+        internal void PlayMovie(string strPath)
         {
             Handheld.PlayFullScreenMovie(TwUtil.GetReadOnlyPath() + strPath, Color.black, FullScreenMovieControlMode.CancelOnInput);
         }
