@@ -39,11 +39,11 @@ namespace TwShell
             ITwCoroutine.BindCoroutineClass(m_MainObj);
 
             // Subsystems start only after TwKVconfig finishes loading.
-            TwKVconfig.Init(new Action(InitScript), true);
+            TwKVconfig.Init(InitSubsystems, true);
 			
         }
 
-        private void InitScript()
+        private void InitSubsystems()
         {
             // A failing subsystem skips those after it, but InitFinsh is still fired below.
             try
