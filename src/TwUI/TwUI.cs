@@ -556,9 +556,8 @@ namespace TwUI
                 oClassUIRoot.manualWidth = 640;
                 oClassUIRoot.fitWidth = true;
                 oClassUIRoot.fitHeight = false;
-                Transform oCamera = m_transRoot.transform;
                 // Keeps the UI hierarchy far from scene content.
-                oCamera.transform.position = new Vector3(0, 9999, 0);
+                m_transRoot.position = new Vector3(0, 9999, 0);
                 SettingUIRoot();
             }
             if (m_transNormalRoot == null)
