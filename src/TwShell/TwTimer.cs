@@ -98,19 +98,16 @@ namespace TwShell
                 return;
             }
 
-            int indexInsertPos = 0;
             for (int i = 0; i < listEvent.Count; i++)
             {
 
                 if (listEvent[i].nNext > timeEvent.nNext)
                 {
-                    listEvent.Insert(indexInsertPos, timeEvent);
+                    listEvent.Insert(i, timeEvent);
                     listNameTimer.Add(timeEvent.strName);
 
                     return;
                 }
-
-                indexInsertPos++;
             }
             //都小于当前值直接尾巴插入就可以了
             listEvent.Add(timeEvent);
