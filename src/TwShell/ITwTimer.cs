@@ -22,10 +22,10 @@ namespace TwShell
         /// nNext is fixed here from the current time, so a timer counts from its creation: created
         /// at stamp 5000 with space 200, it becomes due at 5200.
         /// </summary>
-        public TimerEvent(string str, bool bFlag, int space, Action<string> tFunc, Action<string, object[]> tFuncArgs = null, params object[] args)
+        public TimerEvent(string name, bool repeat, int space, Action<string> tFunc, Action<string, object[]> tFuncArgs = null, params object[] args)
         {
-            strName = str;
-            bRepeat = bFlag;
+            strName = name;
+            bRepeat = repeat;
             nSpace = space;
             tEvent = tFunc;
             tEventArgs = tFuncArgs;
