@@ -745,27 +745,27 @@ namespace TwUI
         }
 
         //隐藏显示的面板，
-        public void HideUIDlg(bool bo = false)
+        public void HideUIDlg(bool active = false)
         {
             if (m_transNormalRoot != null)
-                m_transNormalRoot.gameObject.SetActive(bo);
+                m_transNormalRoot.gameObject.SetActive(active);
             if (m_transFixedRoot != null)
-                m_transFixedRoot.gameObject.SetActive(bo);
+                m_transFixedRoot.gameObject.SetActive(active);
             if (m_transPopupRoot != null)
-                m_transPopupRoot.gameObject.SetActive(bo);
+                m_transPopupRoot.gameObject.SetActive(active);
         }
 
         /// <summary>
         /// Affects the same three roots as HideUIDlg.
         /// </summary>
-        public void ShowUIDlg(bool bo=true)
+        public void ShowUIDlg(bool active=true)
         {
             if (m_transNormalRoot != null)
-                m_transNormalRoot.gameObject.SetActive(bo);
+                m_transNormalRoot.gameObject.SetActive(active);
             if (m_transFixedRoot != null)
-                m_transFixedRoot.gameObject.SetActive(bo);
+                m_transFixedRoot.gameObject.SetActive(active);
             if (m_transPopupRoot != null)
-                m_transPopupRoot.gameObject.SetActive(bo);
+                m_transPopupRoot.gameObject.SetActive(active);
         }
     }
 }
