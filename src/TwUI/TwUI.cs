@@ -20,20 +20,20 @@ namespace TwUI
 		}
 		public object CreateBind(CLRSharp_Instance inst)
 		{
-			return new Base_IMyType(inst);
+			return new ItemBind(inst);
 		}
-		public class Base_IMyType : TUIPageItem
+		public class ItemBind : TUIPageItem
 		{
 			CLRSharp_Instance inst;
 			IMethod _Refresh;
-			IMethod _InitListItem;
+			IMethod _InitPageItem;
 			IMethod _SetItemPanel;
 			/// <summary>
 			/// Methods are matched by substring, so a later name containing the same text
 			/// overwrites an earlier match. A method that is never found leaves its field null, and
 			/// calling it throws.
 			/// </summary>
-			public Base_IMyType(CLRSharp_Instance inst)
+			public ItemBind(CLRSharp_Instance inst)
 			{
 				ThreadContext actx = ThreadContext.activeContext;
 				this.inst = inst;
@@ -42,16 +42,15 @@ namespace TwUI
 				{
 					if (m.Contains("Refresh"))
 					{
-						_Refresh = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
+						_Refresh = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
 					}
 					if (m.Contains("InitPageItem"))
 					{
-						// InitPageItem is stored in the field named _InitListItem.
-						_InitListItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
+						_InitPageItem = this.inst.type.GetMethod(m, MethodParamList.constEmpty());
 					}
 					if (m.Contains("SetItemPanel"))
 					{
-						_SetItemPanel = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
+						_SetItemPanel = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
 					}
 				}
 			}
@@ -65,7 +64,7 @@ namespace TwUI
 			public void InitPageItem()
 			{
 				ThreadContext actx = ThreadContext.activeContext;
-				_InitListItem.Invoke(actx, inst, null);
+				_InitPageItem.Invoke(actx, inst, null);
 			}
 			public void SetItemPanel(string name, GameObject go)
 			{
@@ -88,15 +87,15 @@ namespace TwUI
 		}
 		public object CreateBind(CLRSharp_Instance inst)
 		{
-			return new Base_IMyType(inst);
+			return new ItemBind(inst);
 		}
-		public class Base_IMyType : TUIListItem
+		public class ItemBind : TUIListItem
 		{
 			CLRSharp_Instance inst;
 			IMethod _Refresh;
 			IMethod _InitListItem;
 			IMethod _SetItemPanel;
-			public Base_IMyType(CLRSharp_Instance inst)
+			public ItemBind(CLRSharp_Instance inst)
 			{
 				ThreadContext actx = ThreadContext.activeContext;
 				this.inst = inst;
@@ -105,15 +104,15 @@ namespace TwUI
 				{
 					if (m.Contains("Refresh"))
 					{
-						_Refresh = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
+						_Refresh = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
 					}
 					if (m.Contains("InitListItem"))
 					{
-						_InitListItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
+						_InitListItem = this.inst.type.GetMethod(m, MethodParamList.constEmpty());
 					}
 					if (m.Contains("SetItemPanel"))
 					{
-						_SetItemPanel = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
+						_SetItemPanel = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
 					}
 				}
 			}
@@ -135,8 +134,7 @@ namespace TwUI
 		}
 	}
 	/// <summary>
-	/// Same binding as TwPageItemCrossBind, for TUIGridItem; InitGridItem is stored in
-	/// _InitListItem.
+	/// Same binding as TwPageItemCrossBind, for TUIGridItem.
 	/// </summary>
 	class TwGridItemCrossBind : ICrossBind
 	{
@@ -149,15 +147,15 @@ namespace TwUI
 		}
 		public object CreateBind(CLRSharp_Instance inst)
 		{
-			return new Base_IMyType(inst);
+			return new ItemBind(inst);
 		}
-		public class Base_IMyType : TUIGridItem
+		public class ItemBind : TUIGridItem
 		{
 			CLRSharp_Instance inst;
 			IMethod _Refresh;
-			IMethod _InitListItem;
+			IMethod _InitGridItem;
 			IMethod _SetItemPanel;
-			public Base_IMyType(CLRSharp_Instance inst)
+			public ItemBind(CLRSharp_Instance inst)
 			{
 				ThreadContext actx = ThreadContext.activeContext;
 				this.inst = inst;
@@ -166,15 +164,15 @@ namespace TwUI
 				{
 					if (m.Contains("Refresh"))
 					{
-						_Refresh = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
+						_Refresh = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(int))), actx.environment.GetType(typeof(object[]))));
 					}
 					if (m.Contains("InitGridItem"))
 					{
-						_InitListItem = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.constEmpty());
+						_InitGridItem = this.inst.type.GetMethod(m, MethodParamList.constEmpty());
 					}
 					if (m.Contains("SetItemPanel"))
 					{
-						_SetItemPanel = ((ICLRType)this.inst.type).GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
+						_SetItemPanel = this.inst.type.GetMethod(m, MethodParamList.Make((actx.environment.GetType(typeof(string))), actx.environment.GetType(typeof(UnityEngine.GameObject))));
 					}
 				}
 			}
@@ -186,7 +184,7 @@ namespace TwUI
 			public void InitGridItem()
 			{
 				ThreadContext actx = ThreadContext.activeContext;
-				_InitListItem.Invoke(actx, inst, null);
+				_InitGridItem.Invoke(actx, inst, null);
 			}
 			public void SetItemPanel(string name, GameObject go)
 			{
@@ -558,9 +556,8 @@ namespace TwUI
                 oClassUIRoot.manualWidth = 640;
                 oClassUIRoot.fitWidth = true;
                 oClassUIRoot.fitHeight = false;
-                Transform oCamera = m_transRoot.transform;
                 // Keeps the UI hierarchy far from scene content.
-                oCamera.transform.position = new Vector3(0, 9999, 0);
+                m_transRoot.position = new Vector3(0, 9999, 0);
                 SettingUIRoot();
             }
             if (m_transNormalRoot == null)
@@ -748,27 +745,27 @@ namespace TwUI
         }
 
         //隐藏显示的面板，
-        public void HideUIDlg(bool bo = false)
+        public void HideUIDlg(bool active = false)
         {
             if (m_transNormalRoot != null)
-                m_transNormalRoot.gameObject.SetActive(bo);
+                m_transNormalRoot.gameObject.SetActive(active);
             if (m_transFixedRoot != null)
-                m_transFixedRoot.gameObject.SetActive(bo);
+                m_transFixedRoot.gameObject.SetActive(active);
             if (m_transPopupRoot != null)
-                m_transPopupRoot.gameObject.SetActive(bo);
+                m_transPopupRoot.gameObject.SetActive(active);
         }
 
         /// <summary>
         /// Affects the same three roots as HideUIDlg.
         /// </summary>
-        public void ShowUIDlg(bool bo=true)
+        public void ShowUIDlg(bool active=true)
         {
             if (m_transNormalRoot != null)
-                m_transNormalRoot.gameObject.SetActive(bo);
+                m_transNormalRoot.gameObject.SetActive(active);
             if (m_transFixedRoot != null)
-                m_transFixedRoot.gameObject.SetActive(bo);
+                m_transFixedRoot.gameObject.SetActive(active);
             if (m_transPopupRoot != null)
-                m_transPopupRoot.gameObject.SetActive(bo);
+                m_transPopupRoot.gameObject.SetActive(active);
         }
     }
 }
