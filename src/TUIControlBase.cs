@@ -10,7 +10,7 @@ public class TUIControlBase : MonoBehaviour
     /// </summary>
     protected T Clone<T>() where T : Component
     {
-        GameObject obj = (GameObject)Object.Instantiate(gameObject);
+        GameObject obj = Object.Instantiate(gameObject);
         Transform parent = transform.parent;
         if (parent != null)
         {

@@ -91,7 +91,7 @@ public class TUISprite : TUIControlBase {
     {
         // The copy is reparented and reset only when the source has a parent; otherwise it stays
         // where Instantiate put it.
-        GameObject obj = (GameObject)Object.Instantiate(gameObject);
+        GameObject obj = Object.Instantiate(gameObject);
         Transform parent = gameObject.transform.parent;
         if (obj != null && parent != null)
         {

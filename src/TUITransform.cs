@@ -10,7 +10,7 @@ public class TUITransform : MonoBehaviour
         if (pos != null)
         {
             GameObject prefab = RalriVik.ITwLoader.LoadAsset("prefab", name) as GameObject;
-            GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(prefab);
             SetRoleUIPos(obj);
             return obj;
         }
